@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PointCollider : MonoBehaviour
+{
+    public PointIndexText PointIndex;
+    public bool IsSortChanger = false;
+}

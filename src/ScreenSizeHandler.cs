@@ -1,0 +1,28 @@
+using GarnoNo;
+using UnityEngine;
+
+public class ScreenSizeHandler : RGMonoBehaviour
+{
+    [SerializeField]
+    private RectTransform mainCanvas;
+    // Start is called before the first frame update
+    void Start()
+    {
+        Vector2 point = mainCanvas.rect.size;
+
+        Debug.Log("Size Delta " + point);
+        if (point.y > 1024) {
+            var realCanvasSizeDeltaY = point.y - 1024;
+
+            rectTransform.offsetMax = new Vector2(0, -(realCanvasSizeDeltaY/2));
+            rectTransform.offsetMin = new Vector2(0, realCanvasSizeDeltaY/2);
+        }
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}
