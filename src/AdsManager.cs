@@ -31,6 +31,7 @@ public class AdsManager : MonoSingleton<AdsManager>
     private bool isEventsSet;
 
     public bool HasDisplayedAdOnLastGame { get; set; }
+    public bool HasBanner => adUnitToLoadedMapping[_bannerAdUnits[0]];
     private readonly static string TimestampKey = "OffGameTimestamp";
     /// <summary>
     /// Stays true from Start until the first interstitial is shown, and while it is true

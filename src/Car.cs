@@ -134,7 +134,7 @@ public class Car : PoolableObject
         {
             if (currentRoad)
             {
-                Vector3 a = transitionDirection.NearestPointOnLine(transform.position) - transform.position;
+                Vector3 a = transform.position.NearestPointOnLine(transitionDirection) - transform.position;
 
                 rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, transform.up * defaultVelocity * additionalVelocity, Time.fixedDeltaTime * turnValue * additionalTurn);
                 rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, rigidbody2d.velocity + a.xy(), TimeManager.DeltaTime * GameManager.Instance.GameSettings.LevelUpTransitionCorrectionSpeed);

@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class FullTurnRoad : RoadTurn
 {
-	public override RoadTypes GetRoadType() => isFlipped ? RoadTypes.FullTurnRoadMirror : RoadTypes.FullTurnRoad;
+	public override RoadTypes GetRoadType() => isFlipped ? RoadTypes.LeftFullTurn : RoadTypes.RightFullTurn;
 
 	public override void ShowHighScoreLine(HighScoreLine line)
 	{

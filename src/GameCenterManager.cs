@@ -29,14 +29,16 @@ public class GameCenterManager : GarnoNo.MonoSingleton<GameCenterManager>
 
   private void AuthenticateUser()
   {
+    Social.localUser.Authenticate(success => IsLoginSuccessful = success);
   }
 
   public void PostScoreOnLeaderBoard(int myScore)
   {
+    Social.ReportScore(myScore, leaderboardId, success => { });
   }
 
   public void ShowLeaderboard()
   {
-   
+    Social.ShowLeaderboardUI();
   }
 }

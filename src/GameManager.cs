@@ -362,6 +362,7 @@ public class GameManager : MonoSingleton<GameManager>
 				score);
 		}
 		MissionsManager.Instance.CheckMissionCompleted();
+		CarUserDataManager.Instance.GameplayTime += gameplayTimer;
 		// Stored in PlayerPrefs, so the count carries over between sessions.
 		GameCount++;
 		IsGameOver = true;

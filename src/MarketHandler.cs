@@ -19,7 +19,7 @@ public class MarketHandler : MonoBehaviour
 
     [SerializeField] private MarketCarItem marketButtonTemplate;
     [SerializeField] private RubyBonusButton rubyBonusButton;
-    [SerializeField] private UnlockRandomButton unlockRandomButton;
+    [SerializeField] private MarketBuyButton unlockRandomButton;
     [SerializeField] private TextMeshProUGUI randomUnlockPriceText;
     [SerializeField] private TextMeshProUGUI randomText;
     private ScrollRect scrollRect;

@@ -15,7 +15,7 @@ public class RoadTurn : RoadObject {
     }
 
     public override RoadTypes GetRoadType() {
-        return isFlipped ? RoadTypes.Left : RoadTypes.Right;
+        return isFlipped ? RoadTypes.LeftHalfTurn : RoadTypes.RightHalfTurn;
     }
 
     public void SetFlip(bool isFlipped) {

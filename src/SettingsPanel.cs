@@ -222,7 +222,7 @@ public class SettingsPanel : RGMonoBehaviour
 
     public void OnConsentButtonTap()
     {
-        MonoSingleton<CustomConsentDialogManager>.Instance.ShowConsentDialog(formSafe: false);
+        MonoSingleton<CustomConsentDialogManager>.Instance.ShowConsentDialog(isInitialShow: false);
     }
 
     public void UpdateConsentButton()

@@ -1,0 +1,114 @@
+// "GameScene" as the scene file held it: the managers, the camera, the road, the UI and the
+// popup and pool templates, with their serialized references set. Registered with the stand-in's
+// SceneManager, so a restart rebuilds it the same way.
+using GarnoNo;
+using GarnoNo.CustomConsentDialog;
+using GarnoNo.Popup;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class GameScene
+{
+    public static void Build(string sceneName)
+    {
+        var w = new SceneWiring();
+
+        // Kept across loads; a reloaded scene's copy removes itself.
+        w.Make<CarLoadingManager>("CarLoadingManager");
+
+        var settings = ScriptableObject.CreateInstance<GameSettings>();
+        AssetData.FillFromFile(settings);
+        w.Wire(settings);
+
+        var camera = w.Make<Camera>("Main Camera");
+        camera.gameObject.tag = "MainCamera";
+        camera.orthographicSize = settings.NormalCamSize;
+        camera.transform.position = new Vector3(0, 0, -10);
+        w.Make<Camera2DFollow>(camera.gameObject);
+        w.Make<BackgroundHandler>(camera.gameObject);
+        var shake = w.Make<Shake>(camera.gameObject);
+        shake.camTransform = camera.transform;
+        SceneWiring.Set(w.Make<LevelChangerUIHandler>("LevelChanger"), "currentCamera", camera);
+
+        var game = w.Make<GameManager>("GameManager");
+        game.GameSettings = settings;
+        w.Make<RacingManager>("RacingManager");
+        w.Make<CarUserDataManager>("CarUserDataManager");
+        w.Make<MissionsManager>("MissionsManager");
+        var factory = w.Make<CarFactory>("CarFactory");
+        var driver = ScriptableObject.CreateInstance<AIControlInput>();
+        AssetData.FillFromFile(driver);
+        SceneWiring.Set(factory, "aiDriverTemplate", driver);
+        var roads = w.Make<RoadCreator>("RoadCreator");
+        var line = w.Make<HighScoreLine>("HighScoreLine", roads.transform);
+        line.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        line.gameObject.SetActive(false);
+        w.Make<ObjectPooler>("ObjectPooler");
+        w.Make<AdsManager>("AdsManager");
+        w.Make<PurchaseManager>("PurchaseManager");
+        w.Make<CustomConsentDialogManager>("CustomConsentDialogManager");
+        w.Make<DailyRewardsManager>("DailyRewardsManager");
+        w.Make<GameCenterManager>("GameCenterManager");
+        w.Make<FirebaseManager>("FirebaseManager");
+        w.Make<FacebookManager>("FacebookManager");
+        w.Make<TenjinSDKManager>("TenjinSDKManager");
+        var sound = w.Make<SoundManager>("SoundManager");
+        var clips = new ReorderableList_AudioClip();
+        foreach (var type in System.Enum.GetNames(typeof(AudioTypes)))
+        {
+            clips.List.Add(new AudioClip(type));
+        }
+        SceneWiring.Set(sound, "clips", clips);
+        foreach (var loop in new[] { "tireScreechSource", "lightningShockSource" })
+        {
+            var source = w.Make<AudioSource>(loop, sound.transform);
+            source.clip = new AudioClip(loop);
+            source.loop = true;
+            SceneWiring.Set(sound, loop, source);
+        }
+
+        BuildUI(w, camera);
+        w.Finish();
+        SceneWiring.Set(Object.FindObjectOfType<ObjectPooler>(), "pooledObjectTemplates", Prefabs.Templates(w));
+    }
+
+    static void BuildUI(SceneWiring w, Camera camera)
+    {
+        var canvas = w.Make<Canvas>(new GameObject("Canvas", typeof(RectTransform)));
+        canvas.worldCamera = camera;
+        var ui = canvas.transform;
+
+        var start = w.Make<StartMenu>("StartMenu", ui);
+        w.Make<MenuButtons>("MenuButtons", start.transform);
+        w.Make<GameModeController>("GameModeController", start.transform);
+        var settingsPanel = w.Make<SettingsPanel>("SettingsPanel", start.transform);
+        foreach (var button in new[] { "soundButton", "hapticButton", "restoreButton", "consentButton" })
+        {
+            var item = w.Make<Button>(button, settingsPanel.transform);
+            item.gameObject.AddComponent<Animator>();
+            SceneWiring.Set(settingsPanel, button, item.transform);
+        }
+        w.Make<TapToStart>("TapToStart", start.transform);
+        w.Make<Currency>("Currency", ui);
+        w.Make<Tutorial>("Tutorial", ui);
+        w.Make<PerfectText>("PerfectText", ui);
+        w.Make<ThrowCommentHandler>("ThrowCommentHandler", ui);
+        w.Make<RacingPanelHandler>("RacingPanel", ui);
+        var end = w.Make<EndGameScript>("EndGamePanel", ui);
+        w.Make<ContinuePanel>("ContinuePanel", end.transform).gameObject.SetActive(false);
+        end.gameObject.SetActive(false);
+        w.Make<EndRaceScript>("EndRacePanel", ui);
+        var countdown = w.Make<TextMeshProUGUI>("ResumeCountdown", ui);
+        countdown.enabled = false;
+        SceneWiring.Set(Object.FindObjectOfType<GameManager>(), "resumeCountdownText", countdown);
+        w.Make<PopupManager>("PopupManager", ui);
+
+        var startLine = w.Make<StartLine>("StartLine");
+        startLine.transform.position = new Vector3(0, 2, 0);
+        var lineCollider = startLine.gameObject.AddComponent<BoxCollider2D>();
+        lineCollider.isTrigger = true;
+        lineCollider.size = new Vector2(3, 0.2f);
+        SceneWiring.Set(startLine, "text", w.Make<TextMeshPro>(new GameObject("StartText", typeof(RectTransform))));
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Comments that ThrowCommentHandler can throw on screen.
+/// </summary>
+public enum ThrowComment
+{
+    Perfect
+}

@@ -1,0 +1,115 @@
+// Stand-in for UnityEngine.Rigidbody2D, Joint2D and HingeJoint2D (and a plain 3D Rigidbody): velocities integrated by the physics step; a hinge holds its connected body at a distance.
+
+namespace UnityEngine
+{
+    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
+    public enum ForceMode2D { Force = 0, Impulse = 1 }
+
+    public sealed class Rigidbody2D : Component
+    {
+        [SerializeField] private RigidbodyType2D m_BodyType;
+        [SerializeField] private Vector2 m_Velocity;
+        [SerializeField] private float m_AngularVelocity;
+        [SerializeField] private float m_Mass = 1f;
+        [SerializeField] private float m_Drag;
+        [SerializeField] private float m_AngularDrag;
+        [SerializeField] private float m_GravityScale = 1f;
+        [SerializeField] private bool m_Simulated = true;
+
+        public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
+        public float angularVelocity { get => m_AngularVelocity; set => m_AngularVelocity = value; }
+        public float mass { get => m_Mass; set => m_Mass = value; }
+        public float drag { get => m_Drag; set => m_Drag = value; }
+        public float angularDrag { get => m_AngularDrag; set => m_AngularDrag = value; }
+        public float gravityScale { get => m_GravityScale; set => m_GravityScale = value; }
+        public bool simulated { get => m_Simulated; set => m_Simulated = value; }
+
+        public RigidbodyType2D bodyType
+        {
+            get => m_BodyType;
+            set
+            {
+                m_BodyType = value;
+                if (value == RigidbodyType2D.Static)
+                {
+                    m_Velocity = Vector2.zero;
+                    m_AngularVelocity = 0f;
+                }
+            }
+        }
+
+        public bool isKinematic
+        {
+            get => m_BodyType == RigidbodyType2D.Kinematic;
+            set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
+        }
+
+        public Vector2 position
+        {
+            get => transform.position;
+            set => transform.position = new Vector3(value.x, value.y, transform.position.z);
+        }
+
+        // Degrees about z, read from and written to the transform.
+        public float rotation
+        {
+            get => transform.eulerAngles.z;
+            set => transform.rotation = Quaternion.Euler(0f, 0f, value);
+        }
+
+        public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
+
+        public void AddForce(Vector2 force, ForceMode2D mode)
+        {
+            if (m_BodyType != RigidbodyType2D.Dynamic) return;
+            m_Velocity += mode == ForceMode2D.Force ? force / m_Mass * Time.fixedDeltaTime : force / m_Mass;
+        }
+
+        internal bool Moves => !destroyed && m_Simulated && m_BodyType != RigidbodyType2D.Static && gameObject.activeInHierarchy;
+
+        internal void Integrate(float dt)
+        {
+            if (m_BodyType == RigidbodyType2D.Dynamic)
+            {
+                m_Velocity *= 1f / (1f + dt * m_Drag);
+                m_AngularVelocity *= 1f / (1f + dt * m_AngularDrag);
+            }
+            if (m_Velocity != Vector2.zero) position += m_Velocity * dt;
+            if (m_AngularVelocity != 0f) transform.rotation = Quaternion.AngleAxis(m_AngularVelocity * dt, Vector3.forward) * transform.rotation;
+        }
+    }
+
+    public sealed class Rigidbody : Component { }
+
+    public class Joint2D : Behaviour
+    {
+        [SerializeField] private Rigidbody2D m_ConnectedRigidBody;
+        [SerializeField] private float m_Distance;
+
+        // Setting it measures the distance to hold.
+        public Rigidbody2D connectedBody
+        {
+            get => m_ConnectedRigidBody;
+            set
+            {
+                m_ConnectedRigidBody = value;
+                if (value != null) m_Distance = (value.position - (Vector2)transform.position).magnitude;
+            }
+        }
+
+        internal void Apply()
+        {
+            Rigidbody2D body = m_ConnectedRigidBody;
+            if (destroyed || !enabled || !gameObject.activeInHierarchy || body == null || !body.Moves) return;
+            Vector2 anchor = transform.position;
+            Vector2 d = body.position - anchor;
+            float length = d.magnitude;
+            if (length < 1e-6f) return;
+            Vector2 n = d / length;
+            body.position = anchor + n * m_Distance;
+            body.velocity -= n * Vector2.Dot(body.velocity, n);
+        }
+    }
+
+    public sealed class HingeJoint2D : Joint2D { }
+}

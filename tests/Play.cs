@@ -1,0 +1,62 @@
+// Drives the game scene the way the host does: the builder, typed commands, kept prefs and logs.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class Play : IDisposable
+{
+    public readonly List<string> Log = new List<string>();
+    public readonly StringWriter Output = new StringWriter();
+    readonly string prefsFile = Path.Combine(Path.GetTempPath(), "test-" + Guid.NewGuid() + ".prefs");
+    readonly HostConsole console;
+
+    public Play()
+    {
+        EngineLoop.Reset();
+        Debug.Output = null;
+        Debug.Logged += Log.Add;
+        PlayerPrefs.UseFile(prefsFile);
+        UnityEngine.Random.InitState(1);
+        console = new HostConsole(Output);
+        SceneManager.SetBuilder(GameScene.Build);
+    }
+
+    // Starts the app: the first scene load and its first frame.
+    public Play Start()
+    {
+        EngineLoop.LoadFirstScene("GameScene");
+        EngineLoop.Step();
+        return this;
+    }
+
+    public Play Do(params string[] commands)
+    {
+        foreach (var command in commands)
+        {
+            console.Execute(command);
+        }
+        return this;
+    }
+
+    public string Show()
+    {
+        Output.GetStringBuilder().Clear();
+        console.Execute("show");
+        return Output.ToString();
+    }
+
+    public static T Find<T>(int n = 1) where T : Component => (T)HostConsole.Find(typeof(T).Name + "#" + n);
+
+    public void Dispose()
+    {
+        Debug.Logged -= Log.Add;
+        EngineLoop.Reset();
+        PlayerPrefs.UseFile(null);
+        File.Delete(prefsFile);
+    }
+}
