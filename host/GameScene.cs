@@ -70,6 +70,29 @@ public static class GameScene
 
         BuildUI(w, camera);
         w.Finish();
+
+        // Art the assets named: blank placeholders.
+        foreach (var car in Object.FindObjectOfType<CarUserDataManager>().carDetails.List)
+        {
+            car.Image = new Sprite(car.Key);
+            car.PerfectImage = new Sprite(car.Key + "Perfect");
+        }
+        var daily = Object.FindObjectOfType<DailyRewardsManager>();
+        for (int i = 0; i < 4; i++)
+        {
+            daily.DailyCarImages.Add(new Sprite("DailyCar" + (i + 1)));
+        }
+        var dailyPopup = (DailyRewardsPopup)SceneWiring.Get(daily, "popupTemplate");
+        var dailyButtons = (System.Collections.Generic.List<DailyRewardButton>)SceneWiring.Get(dailyPopup, "buttons");
+        for (int day = 1; day <= 5; day++)
+        {
+            var button = w.Prefab<DailyRewardButton>("Day" + day, true);
+            button.transform.SetParent(dailyPopup.transform, false);
+            SceneWiring.Set(button, "rewardDay", day);
+            dailyButtons.Add(button);
+        }
+        var completed = (RaceCompletedPanelHandler)SceneWiring.Get(Object.FindObjectOfType<EndRaceScript>(), "raceCompletedPanel");
+        SceneWiring.Set(completed, "rankingBackgrounds", new[] { new Sprite("First"), new Sprite("Second"), new Sprite("Third"), new Sprite("Other") });
         SceneWiring.Set(Object.FindObjectOfType<ObjectPooler>(), "pooledObjectTemplates", Prefabs.Templates(w));
     }
 

@@ -114,6 +114,10 @@ public class HostConsole
 
     void Show()
     {
+        foreach (var popup in UnityEngine.Object.FindObjectsOfType<GarnoNo.Popup.PopupBase>())
+        {
+            output.WriteLine($"popup: {popup.GetType().Name}");
+        }
         foreach (var text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
         {
             if (text.enabled && !string.IsNullOrWhiteSpace(text.text))

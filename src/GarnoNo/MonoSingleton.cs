@@ -2,7 +2,7 @@
  * Base for scene-wide managers. Instance is looked up on first use (subclasses declare their own
  * Awake, so nothing is registered there) and again once the cached object is destroyed, e.g. after
  * a scene reload; it is null while no such object is active. Each instance gets its Init call
- * once, on the first lookup that finds it.
+ * once, on the first lookup that finds it, which for the others is their Awake.
  */
 using UnityEngine;
 
@@ -29,6 +29,13 @@ namespace GarnoNo
                 }
                 return instance;
             }
+        }
+
+        // Unity calls this only on subclasses that declare no Awake: those are set up as the scene
+        // starts.
+        private void Awake()
+        {
+            _ = Instance;
         }
 
         public virtual void Init()
