@@ -47,6 +47,7 @@ public class SceneWiring
         { typeof(MarketHandler), new[] { typeof(ScrollRect) } },
         { typeof(MenuButtonItem), new[] { typeof(Button) } },
         { typeof(MarketBuyButton), new[] { typeof(Button) } },
+        { typeof(MarketCarItem), new[] { typeof(Button) } },
         { typeof(RubyBonusButton), new[] { typeof(Button) } },
         { typeof(ButtonPressSoundHandler), new[] { typeof(Button) } },
         { typeof(GarnoNo.RubyFlowHandler), new[] { typeof(Canvas) } },
@@ -186,7 +187,8 @@ public class SceneWiring
             {
                 return;
             }
-            foreach (var field in t.GetFields(Fields).Where(IsSerialized))
+            // Hidden fields are set by code, not in the inspector.
+            foreach (var field in t.GetFields(Fields).Where(f => IsSerialized(f) && !f.IsDefined(typeof(HideInInspector), true)))
             {
                 var value = field.GetValue(target);
                 if (value is Object unityObject ? unityObject != null : value != null)
