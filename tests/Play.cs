@@ -17,7 +17,7 @@ public class Play : IDisposable
 
     public Play()
     {
-        EngineLoop.Reset();
+        NewAppRun();
         Debug.Output = null;
         Debug.Logged += Log.Add;
         PlayerPrefs.UseFile(prefsFile);
@@ -26,12 +26,30 @@ public class Play : IDisposable
         SceneManager.SetBuilder(GameScene.Build);
     }
 
+    // A fresh process as far as the game can tell: the engine and the values kept for one app run.
+    public static void NewAppRun()
+    {
+        EngineLoop.Reset();
+        foreach (var field in new[] { "isNewUser", "willShowRoutineVIPPopup" })
+        {
+            typeof(CarUserDataManager).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(null, field == "isNewUser" ? null : (object)true);
+        }
+    }
+
     // Starts the app: the first scene load and its first frame.
     public Play Start()
     {
         EngineLoop.LoadFirstScene("GameScene");
         EngineLoop.Step();
         return this;
+    }
+
+    // Quits and starts the app again; kept values stay.
+    public Play Relaunch()
+    {
+        NewAppRun();
+        return Start();
     }
 
     public Play Do(params string[] commands)
