@@ -117,7 +117,13 @@ public static class GameScene
         w.Make<Tutorial>("Tutorial", ui);
         w.Make<PerfectText>("PerfectText", ui);
         w.Make<ThrowCommentHandler>("ThrowCommentHandler", ui);
-        w.Make<RacingPanelHandler>("RacingPanel", ui);
+        var racingPanel = w.Make<RacingPanelHandler>("RacingPanel", ui);
+        var top3 = new RankingIndicatorHandler[3];
+        for (int i = 0; i < 3; i++)
+        {
+            top3[i] = w.Make<RankingIndicatorHandler>("Rank" + (i + 1), racingPanel.transform);
+        }
+        SceneWiring.Set(racingPanel, "top3Indicators", top3);
         var end = w.Make<EndGameScript>("EndGamePanel", ui);
         w.Make<ContinuePanel>("ContinuePanel", end.transform).gameObject.SetActive(false);
         end.gameObject.SetActive(false);

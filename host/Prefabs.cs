@@ -13,17 +13,19 @@ public static class Prefabs
     const float Length = 4.25f;
     const float Half = 1.2f;
     const float Thick = 0.2f;
+    // The loop's exit is this much wider each side: a car let go near the loop's end swings out before it straightens.
+    const float ExitSlack = 0.5f;
 
     public static List<PoolableObject> Templates(SceneWiring w)
     {
         var templates = new List<PoolableObject>
         {
-            Straight<RoadStraight>(w, "RoadStraight"), Straight<RoadScaler>(w, "RoadScaler"), Straight<RoadFinish>(w, "RoadFinish"),
+            Straight<RoadStraight>("RoadStraight"), Straight<RoadScaler>("RoadScaler"), Straight<RoadFinish>("RoadFinish"),
             HalfTurn(), FullTurn(), BackTurn(),
             Car(w), RubyItem(), PinJoint(), WheelTrail(), SoundObject(),
             Ui<Ruby>(w, "Ruby", typeof(ParticleSystem), typeof(ParticleSystemRenderer), typeof(Image)),
             Ui<UIRubyPiece>(w, "UIRubyPiece", typeof(Image), typeof(Rigidbody2D)),
-            Ui<MissionButton>(w, "MissionButton"),
+            MissionButton(w),
             Ranking<RaceOverResultRankingHandler>(w, "RaceOverResultRanking"),
             Ranking<RaceOverPlayerResultRankingHandler>(w, "RaceOverPlayerResultRanking"),
         };
@@ -114,19 +116,19 @@ public static class Prefabs
     }
 
     // Both edges of a straight lane from a to b, leaving out the part between gapFrom and gapTo (distances from a).
-    static void Edges(RoadObject road, Vector2 a, Vector2 b, float gapFrom = -1, float gapTo = -1)
+    static void Edges(RoadObject road, Vector2 a, Vector2 b, float gapFrom = float.NaN, float gapTo = float.NaN, float half = Half)
     {
-        Vector2 dir = (b - a).normalized, side = new Vector2(dir.y, -dir.x) * (Half + Thick / 2);
+        Vector2 dir = (b - a).normalized, side = new Vector2(dir.y, -dir.x) * (half + Thick / 2);
         float length = (b - a).magnitude;
         foreach (var s in new[] { side, -side })
         {
-            if (gapFrom < 0)
+            if (float.IsNaN(gapFrom))
             {
                 Wall(road, a + s, b + s);
                 continue;
             }
-            Wall(road, a + s, a + s + dir * gapFrom);
-            Wall(road, a + s + dir * gapTo, a + s + dir * length);
+            if (gapFrom > 0) Wall(road, a + s, a + s + dir * gapFrom);
+            if (gapTo < length) Wall(road, a + s + dir * gapTo, a + s + dir * length);
         }
     }
 
@@ -141,7 +143,7 @@ public static class Prefabs
         return box;
     }
 
-    static T Straight<T>(SceneWiring w, string name) where T : RoadObject
+    static T Straight<T>(string name) where T : RoadObject
     {
         var road = Road<T>(name);
         EndPoint(road, new Vector2(0, Length), 0);
@@ -223,9 +225,9 @@ public static class Prefabs
     {
         const float radius = 3.305f, enter = Length * 1.278f;
         var road = Turn<RoadBackTurn>("RoadBackTurn", radius, enter, 270);
-        float exitY = enter - radius, gap = Half + Thick;
-        Edges(road, Vector2.zero, new Vector2(0, enter), exitY - gap, exitY + gap);
-        Edges(road, new Vector2(radius, exitY), new Vector2(-exitY, exitY), radius - gap, radius + gap);
+        float exitY = enter - radius, exitHalf = Half + ExitSlack;
+        Edges(road, Vector2.zero, new Vector2(0, enter), exitY - exitHalf - Thick, exitY + exitHalf + Thick);
+        Edges(road, new Vector2(radius, exitY), new Vector2(-exitY, exitY), radius - Half - Thick, radius + Half + Thick, exitHalf);
         EndPoint(road, new Vector2(-exitY, exitY), 90);
         SceneWiring.Set(road, "PerfectPoint", Point("PerfectPoint", road.transform, new Vector2(radius, exitY), 90));
         SceneWiring.Set(road, "EnterRoad", Art("EnterRoad", road.transform, new Vector2(0, exitY)).transform);
@@ -322,6 +324,15 @@ public static class Prefabs
         var component = go.AddComponent<T>();
         w.Wire(component);
         return component;
+    }
+
+    // The popup sets itself on each row it takes from the pool; the template holds none.
+    static MissionButton MissionButton(SceneWiring w)
+    {
+        var button = Ui<MissionButton>(w, "MissionButton");
+        button.Popup = null;
+        button.MissionInfo = null;
+        return button;
     }
 
     // The row's car image is its own MenuCarAnimationHandler, not the scene's.

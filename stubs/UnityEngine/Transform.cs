@@ -25,7 +25,7 @@ namespace UnityEngine
             set => localRotation = Quaternion.Euler(value);
         }
 
-        // World values: the parent's transform applied to the local ones (rotation ignores scale, as in Unity).
+        // World values: the parent's transform applied to the local ones (rotation ignores scale but mirrors with a negative one, as in Unity).
         public Vector3 position
         {
             get => parentT == null ? m_LocalPosition : parentT.TransformPoint(m_LocalPosition);
@@ -34,8 +34,8 @@ namespace UnityEngine
 
         public Quaternion rotation
         {
-            get => parentT == null ? m_LocalRotation : parentT.rotation * m_LocalRotation;
-            set => localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
+            get => parentT == null ? m_LocalRotation : parentT.rotation * Mirror(parentT.lossyScale, m_LocalRotation);
+            set => localRotation = parentT == null ? value : Mirror(parentT.lossyScale, Quaternion.Inverse(parentT.rotation) * value);
         }
 
         public Vector3 eulerAngles
@@ -74,6 +74,13 @@ namespace UnityEngine
         }
 
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
+
+        // Under a parent scaled negatively on an axis, a child's rotation is mirrored the same way.
+        static Quaternion Mirror(Vector3 s, Quaternion q)
+        {
+            float sx = s.x < 0 ? -1 : 1, sy = s.y < 0 ? -1 : 1, sz = s.z < 0 ? -1 : 1;
+            return new Quaternion(q.x * sy * sz, q.y * sx * sz, q.z * sx * sy, q.w);
+        }
 
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
 

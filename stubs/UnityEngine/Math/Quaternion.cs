@@ -38,35 +38,43 @@ namespace UnityEngine
             get
             {
                 Quaternion q = normalized;
-                float m00 = 1 - 2 * (q.y * q.y + q.z * q.z);
-                float m02 = 2 * (q.x * q.z + q.w * q.y);
-                float m10 = 2 * (q.x * q.y + q.w * q.z);
-                float m11 = 1 - 2 * (q.x * q.x + q.z * q.z);
-                float m12 = 2 * (q.y * q.z - q.w * q.x);
-                float m20 = 2 * (q.x * q.z - q.w * q.y);
-                float m22 = 1 - 2 * (q.x * q.x + q.y * q.y);
-                float ex = (float)Math.Asin(Mathf.Clamp(-m12, -1f, 1f));
-                float ey, ez;
-                if (Math.Abs(m12) < 0.9999f)
+                double x = q.x, y = q.y, z = q.z, w = q.w;
+                double m00 = 1 - 2 * (y * y + z * z);
+                double m02 = 2 * (x * z + w * y);
+                double m10 = 2 * (x * y + w * z);
+                double m11 = 1 - 2 * (x * x + z * z);
+                double m12 = 2 * (y * z - w * x);
+                double m20 = 2 * (x * z - w * y);
+                double m22 = 1 - 2 * (x * x + y * y);
+                double ex = Math.Asin(Math.Clamp(-m12, -1, 1));
+                double ey, ez;
+                if (Math.Abs(m12) < 0.9999)
                 {
-                    ey = (float)Math.Atan2(m02, m22);
-                    ez = (float)Math.Atan2(m10, m11);
+                    ey = Math.Atan2(m02, m22);
+                    ez = Math.Atan2(m10, m11);
                 }
                 else
                 {
                     // Gimbal lock: x is +-90, so only y - z (or y + z) is defined; put it all in y.
-                    ey = (float)Math.Atan2(-m20, m00);
-                    ez = 0f;
+                    ey = Math.Atan2(-m20, m00);
+                    ez = 0;
                 }
                 return new Vector3(WrapDegrees(ex), WrapDegrees(ey), WrapDegrees(ez));
             }
             set { this = Euler(value); }
         }
 
-        private static float WrapDegrees(float radians)
+        // In 0..360; float noise round a whole degree (359.99997, 180.00002) reads as that degree.
+        private static float WrapDegrees(double radians)
         {
-            float d = Mathf.Repeat(radians * Mathf.Rad2Deg, 360f);
-            return d >= 360f ? 0f : d;
+            double d = radians * 180.0 / Math.PI;
+            d -= Math.Floor(d / 360.0) * 360.0;
+            double whole = Math.Round(d);
+            if (Math.Abs(d - whole) < 1e-3)
+            {
+                d = whole;
+            }
+            return d >= 360.0 ? 0f : (float)d;
         }
 
         public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
