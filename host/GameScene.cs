@@ -14,8 +14,19 @@ public static class GameScene
     {
         var w = new SceneWiring();
 
-        // Kept across loads; a reloaded scene's copy removes itself.
-        w.Make<CarLoadingManager>("CarLoadingManager");
+        if (Object.FindObjectOfType<AdsManager>() == null)
+        {
+            // The app-wide managers, made once as a boot scene would and kept across loads.
+            var app = new GameObject("AppManagers");
+            Object.DontDestroyOnLoad(app);
+            w.Make<CarLoadingManager>("CarLoadingManager", app.transform);
+            w.Make<AdsManager>("AdsManager", app.transform);
+            w.Make<PurchaseManager>("PurchaseManager", app.transform);
+            w.Make<GameCenterManager>("GameCenterManager", app.transform);
+            w.Make<FirebaseManager>("FirebaseManager", app.transform);
+            w.Make<FacebookManager>("FacebookManager", app.transform);
+            w.Make<TenjinSDKManager>("TenjinSDKManager", app.transform);
+        }
 
         var settings = ScriptableObject.CreateInstance<GameSettings>();
         AssetData.FillFromFile(settings);
@@ -45,14 +56,8 @@ public static class GameScene
         line.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
         line.gameObject.SetActive(false);
         w.Make<ObjectPooler>("ObjectPooler");
-        w.Make<AdsManager>("AdsManager");
-        w.Make<PurchaseManager>("PurchaseManager");
         w.Make<CustomConsentDialogManager>("CustomConsentDialogManager");
         w.Make<DailyRewardsManager>("DailyRewardsManager");
-        w.Make<GameCenterManager>("GameCenterManager");
-        w.Make<FirebaseManager>("FirebaseManager");
-        w.Make<FacebookManager>("FacebookManager");
-        w.Make<TenjinSDKManager>("TenjinSDKManager");
         var sound = w.Make<SoundManager>("SoundManager");
         var clips = new ReorderableList_AudioClip();
         foreach (var type in System.Enum.GetNames(typeof(AudioTypes)))
@@ -91,6 +96,18 @@ public static class GameScene
             SceneWiring.Set(button, "rewardDay", day);
             dailyButtons.Add(button);
         }
+        var market = (PopupMarket)SceneWiring.Get(Object.FindObjectOfType<MenuButtons>(), "marketPopupTemplate");
+        SceneWiring.Set(SceneWiring.Get(market, "marketHandler"), "rubyBonusButton", SceneWiring.Get(market, "rubyBonusButton"));
+        var carItem = SceneWiring.Get(SceneWiring.Get(market, "marketHandler"), "marketButtonTemplate");
+        ((GameObject)SceneWiring.Get(carItem, "selectedIcon")).AddComponent<Animator>();
+        var vip = SceneWiring.Get(Object.FindObjectOfType<GameManager>(), "vipPopupTemplate");
+        ((TextMeshProUGUI)SceneWiring.Get(vip, "termsText")).gameObject.AddComponent<OpenHyperlinks>();
+        var consent = (Component)SceneWiring.Get(Object.FindObjectOfType<CustomConsentDialogManager>(), "popupTemplate");
+        var consentText = w.Prefab<CustomConsentDialogLinkHandler>("consentText", true).GetComponent<TextMeshProUGUI>();
+        consentText.text = "We and our partners use your data for personalised ads and analytics. See the privacy policies of " +
+            "<link=\"google\">Google</link>, <link=\"facebook\">Facebook</link>, <link=\"mopub-privacy\">MoPub</link> " +
+            "and <link=\"mopub-partners\">its partners</link>.";
+        consentText.transform.SetParent(consent.transform, false);
         var completed = (RaceCompletedPanelHandler)SceneWiring.Get(Object.FindObjectOfType<EndRaceScript>(), "raceCompletedPanel");
         SceneWiring.Set(completed, "rankingBackgrounds", new[] { new Sprite("First"), new Sprite("Second"), new Sprite("Third"), new Sprite("Other") });
         SceneWiring.Set(Object.FindObjectOfType<ObjectPooler>(), "pooledObjectTemplates", Prefabs.Templates(w));

@@ -79,8 +79,8 @@ public class DailyRewardsPopup : PopupBase
 
     IEnumerator ClaimRoutine()
     {
-        DailyRewardsManager.Instance.DailyRewardButtonPressed();
         int cars = DailyRewardsManager.Instance.ClaimedCars;
+        DailyRewardsManager.Instance.DailyRewardButtonPressed();
         if (claimedDay == 4 && cars < 4)
         {
             CarClaimImage.sprite = CarClaimShadow.sprite = DailyRewardsManager.Instance.DailyCarImages[cars];

@@ -30,6 +30,14 @@ public class Play : IDisposable
     public static void NewAppRun()
     {
         EngineLoop.Reset();
+        AudioListener.volume = 1f;
+        foreach (var sdk in new[] { typeof(MoPubManager), typeof(MaxSdkCallbacks) })
+        {
+            foreach (var handler in sdk.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
+            {
+                handler.SetValue(null, null);
+            }
+        }
         foreach (var field in new[] { "isNewUser", "willShowRoutineVIPPopup" })
         {
             typeof(CarUserDataManager).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
