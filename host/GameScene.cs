@@ -19,7 +19,7 @@ public static class GameScene
             // The app-wide managers, made once as a boot scene would and kept across loads.
             var app = new GameObject("AppManagers");
             Object.DontDestroyOnLoad(app);
-            w.Make<CarLoadingManager>("CarLoadingManager", app.transform);
+            w.Make<CarLoadingManager>("CarLoadingManager");
             w.Make<AdsManager>("AdsManager", app.transform);
             w.Make<PurchaseManager>("PurchaseManager", app.transform);
             w.Make<GameCenterManager>("GameCenterManager", app.transform);
@@ -96,6 +96,14 @@ public static class GameScene
             SceneWiring.Set(button, "rewardDay", day);
             dailyButtons.Add(button);
         }
+        // Texts the scene's UI held.
+        var tutorial = Object.FindObjectOfType<Tutorial>();
+        foreach (var (step, text) in new[] { ("tapAndHoldStep", "Tap and hold"), ("holdStep", "Hold"), ("releaseStep", "Release") })
+        {
+            ((GameObject)SceneWiring.Get(tutorial, step)).AddComponent<TextMeshProUGUI>().text = text;
+        }
+        tutorial.gameObject.SetActive(false);
+        ((TextMeshProUGUI)SceneWiring.Get(Object.FindObjectOfType<TapToStart>(), "text")).text = "Tap to start";
         var market = (PopupMarket)SceneWiring.Get(Object.FindObjectOfType<MenuButtons>(), "marketPopupTemplate");
         SceneWiring.Set(SceneWiring.Get(market, "marketHandler"), "rubyBonusButton", SceneWiring.Get(market, "rubyBonusButton"));
         var carItem = SceneWiring.Get(SceneWiring.Get(market, "marketHandler"), "marketButtonTemplate");
