@@ -93,6 +93,10 @@ public class SceneWiring
             }
         }
         var component = go.GetComponent(type) ?? go.AddComponent(type);
+        if (component is Selectable selectable && selectable.targetGraphic == null)
+        {
+            selectable.targetGraphic = go.GetComponent<Graphic>() ?? go.AddComponent<Image>();
+        }
         AssetData.FillFromFile(component);
         if (wire)
         {

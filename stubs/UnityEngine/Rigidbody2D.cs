@@ -85,6 +85,7 @@ namespace UnityEngine
     {
         [SerializeField] private Rigidbody2D m_ConnectedRigidBody;
         [SerializeField] private float m_Distance;
+        [SerializeField] private Vector2 m_Arm;
 
         // Setting it measures the distance to hold.
         public Rigidbody2D connectedBody
@@ -93,7 +94,9 @@ namespace UnityEngine
             set
             {
                 m_ConnectedRigidBody = value;
-                if (value != null) m_Distance = (value.position - (Vector2)transform.position).magnitude;
+                if (value == null) return;
+                m_Arm = value.position - (Vector2)transform.position;
+                m_Distance = m_Arm.magnitude;
             }
         }
 
@@ -108,6 +111,9 @@ namespace UnityEngine
             Vector2 n = d / length;
             body.position = anchor + n * m_Distance;
             body.velocity -= n * Vector2.Dot(body.velocity, n);
+            // The body is held at a point of its own, so it turns as it swings round the anchor.
+            body.transform.rotation = Quaternion.Euler(0f, 0f, Vector2.SignedAngle(m_Arm, n)) * body.transform.rotation;
+            m_Arm = n;
         }
     }
 
