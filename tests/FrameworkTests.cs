@@ -35,7 +35,7 @@ public class FrameworkTests
         Assert.True(factory == null);
         Assert.NotNull(CarFactory.Instance);
         Assert.NotSame(factory, CarFactory.Instance);
-        Assert.Single(play.Log.Where(line => line.StartsWith("Store: initialized")));
-        Assert.Single(play.Log.Where(line => line.StartsWith("Ad: sdk initialized")));
+        Assert.Single(play.Log, line => line.StartsWith("Store: initialized"));
+        Assert.Single(play.Log, line => line.StartsWith("Ad: sdk initialized"));
     }
 }
