@@ -193,11 +193,31 @@ public static class Prefabs
         var collider = point.gameObject.AddComponent<PointCollider>();
         collider.PointIndex = index;
 
-        // Where a computer car starts holding, and where it lets go.
-        Across("AIFlingGuide", road.transform, new Vector2(0, startY), Vector2.up, 1.2f, "AIFlingGuide");
-        Across("AIEarlyReleaseGuide", road.transform, pivot + At(end + 30) * radius, Tangent(end + 30), 0.4f, "AIEarlyReleaseGuide");
-        Across("AIReleaseGuide", road.transform, pivot + At(end + 12) * radius, Tangent(end + 12), 0.4f, "AIReleaseGuide");
+        // Where a computer car starts holding: a slanted line, before the turn on the lane's outer
+        // side and well into it on the inner side, so the rope comes out about as long as the
+        // road's radius wherever the car is across the lane. The car sees a guide from 0.5 away
+        // (Car.DetectAIFlingGuide), so the line lies that far beyond where it should press.
+        float slope = radius > 4 ? 2.7f : 2.4f, lift = 0.3f + 0.5f * Mathf.Sqrt(1 + slope * slope);
+        Guide("AIFlingGuide", road.transform, new Vector2(-1.8f, startY + lift - 1.7f * slope), new Vector2(0.9f, startY + lift + slope), 0.4f);
+        // Where it lets go, after a short wait of its own: at the early release guide, 22 degrees
+        // before the turn's end; the release guide, 10 degrees before it, stops one that missed it.
+        foreach (var (guide, before) in new[] { ("AIEarlyReleaseGuide", 22f), ("AIReleaseGuide", 10f) })
+        {
+            Guide(guide, road.transform, pivot + At(end + before) * (radius + 1.5f), pivot + At(end + before) * (radius - 1.5f), 0.4f);
+        }
         return road;
+    }
+
+    // A computer car's guide on the layer of its name: a trigger whose near edge runs from a to b,
+    // reaching depth ahead of it (to the left of a to b).
+    static void Guide(string name, Transform parent, Vector2 a, Vector2 b, float depth)
+    {
+        Vector2 edge = b - a, ahead = new Vector2(-edge.y, edge.x).normalized;
+        var t = Point(name, parent, (a + b) / 2 + ahead * depth / 2, Mathf.Atan2(edge.y, edge.x) * Mathf.Rad2Deg);
+        t.gameObject.layer = LayerMask.NameToLayer(name);
+        var box = t.gameObject.AddComponent<BoxCollider2D>();
+        box.isTrigger = true;
+        box.size = new Vector2(edge.magnitude, depth);
     }
 
     static Vector2 At(float degrees) => new Vector2(Mathf.Cos(degrees * Mathf.Deg2Rad), Mathf.Sin(degrees * Mathf.Deg2Rad));
