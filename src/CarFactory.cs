@@ -149,7 +149,8 @@ public class CarFactory : MonoSingleton<CarFactory>
         CarSetup details = allCars[Random.Range(0, allCars.Count)];
 
         string driverName = NameHelper.GetNameExcept(usedNames);
-        usedNames.Add(driverName);
+        // Kept as the list spells it, since NameHelper changes the case of the name it hands out.
+        usedNames.Add(NameHelper.AllNames.First(n => string.Equals(n, driverName, System.StringComparison.OrdinalIgnoreCase)));
 
         CreateCar(driver, raceIndex, details, driverName);
     }
@@ -168,6 +169,8 @@ public class CarFactory : MonoSingleton<CarFactory>
     private Car CreateCar(BaseControlInput driver, int raceIndex, CarSetup details, string driverName)
     {
         Car car = ObjectPooler.Instance.GetPooledObject<Car>();
+        // The starting tire trail colour is a plain property that no prefab holds.
+        car.CurrentTrailColor = GameManager.Instance.GameSettings.TireTrailMin;
         car.ChangeSelectedCar(details);
         car.Driver = driver;
         car.RaceIndex = raceIndex;
