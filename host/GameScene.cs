@@ -32,11 +32,12 @@ public static class GameScene
         AssetData.FillFromFile(settings);
         w.Wire(settings);
 
-        var camera = w.Make<Camera>("Main Camera");
+        // The rig follows the car; the camera, which Shake holds at its rest spot, sits in it at local zero.
+        var rig = w.Make<Camera2DFollow>("CameraRig");
+        rig.transform.position = new Vector3(0, 0, -10);
+        var camera = w.Make<Camera>("Main Camera", rig.transform);
         camera.gameObject.tag = "MainCamera";
         camera.orthographicSize = settings.NormalCamSize;
-        camera.transform.position = new Vector3(0, 0, -10);
-        w.Make<Camera2DFollow>(camera.gameObject);
         w.Make<BackgroundHandler>(camera.gameObject);
         var shake = w.Make<Shake>(camera.gameObject);
         shake.camTransform = camera.transform;
@@ -88,6 +89,7 @@ public static class GameScene
             daily.DailyCarImages.Add(new Sprite("DailyCar" + (i + 1)));
         }
         var dailyPopup = (DailyRewardsPopup)SceneWiring.Get(daily, "popupTemplate");
+        ((GameObject)SceneWiring.Get(dailyPopup, "carUnlockedPanel")).SetActive(false);
         var dailyButtons = (System.Collections.Generic.List<DailyRewardButton>)SceneWiring.Get(dailyPopup, "buttons");
         for (int day = 1; day <= 5; day++)
         {
@@ -105,20 +107,42 @@ public static class GameScene
         tutorial.gameObject.SetActive(false);
         ((TextMeshProUGUI)SceneWiring.Get(Object.FindObjectOfType<TapToStart>(), "text")).text = "Tap to start";
         var market = (PopupMarket)SceneWiring.Get(Object.FindObjectOfType<MenuButtons>(), "marketPopupTemplate");
-        SceneWiring.Set(SceneWiring.Get(market, "marketHandler"), "rubyBonusButton", SceneWiring.Get(market, "rubyBonusButton"));
-        var carItem = SceneWiring.Get(SceneWiring.Get(market, "marketHandler"), "marketButtonTemplate");
+        // One ruby bonus button, the popup's, shared with the handler; the list scrolls its cars in a view four wide.
+        var marketHandler = (MarketHandler)SceneWiring.Get(market, "marketHandler");
+        Object.DestroyImmediate(((Component)SceneWiring.Get(marketHandler, "rubyBonusButton")).gameObject);
+        SceneWiring.Set(marketHandler, "rubyBonusButton", SceneWiring.Get(market, "rubyBonusButton"));
+        SetScroll(marketHandler.GetComponent<ScrollRect>(), (RectTransform)SceneWiring.Get(marketHandler, "contentTransform"),
+            new Vector2(4, 1), new Vector2(Object.FindObjectOfType<CarUserDataManager>().carDetails.List.Count, 1));
+        var missions = SceneWiring.Get(Object.FindObjectOfType<MenuButtons>(), "missionsPopupTemplate");
+        SetScroll((ScrollRect)SceneWiring.Get(missions, "scroll"), (RectTransform)SceneWiring.Get(missions, "missionsList"),
+            new Vector2(1, 5), new Vector2(1, Object.FindObjectOfType<MissionsManager>().Missions.List.Count));
+        var carItem = SceneWiring.Get(marketHandler, "marketButtonTemplate");
         ((GameObject)SceneWiring.Get(carItem, "selectedIcon")).AddComponent<Animator>();
         var vip = SceneWiring.Get(Object.FindObjectOfType<GameManager>(), "vipPopupTemplate");
         ((TextMeshProUGUI)SceneWiring.Get(vip, "termsText")).gameObject.AddComponent<OpenHyperlinks>();
         var consent = (Component)SceneWiring.Get(Object.FindObjectOfType<CustomConsentDialogManager>(), "popupTemplate");
         var consentText = w.Prefab<CustomConsentDialogLinkHandler>("consentText", true).GetComponent<TextMeshProUGUI>();
         consentText.text = "We and our partners use your data for personalised ads and analytics. See the privacy policies of " +
-            "<link=\"google\">Google</link>, <link=\"facebook\">Facebook</link>, <link=\"mopub-privacy\">MoPub</link> " +
-            "and <link=\"mopub-partners\">its partners</link>.";
+            "<link=\"google\">Google</link>, <link=\"facebook\">Facebook</link>, <link=\"mopub-privacy\">MoPub</link>, " +
+            "<link=\"mopub-partners\">its partners</link>, <link=\"tenjin\">Tenjin</link>, <link=\"gameanalytics\">GameAnalytics</link> " +
+            "and <link=\"belvotec\">ours</link>.";
         consentText.transform.SetParent(consent.transform, false);
         var completed = (RaceCompletedPanelHandler)SceneWiring.Get(Object.FindObjectOfType<EndRaceScript>(), "raceCompletedPanel");
+        var failed = SceneWiring.Get(Object.FindObjectOfType<EndRaceScript>(), "raceFailedPanel");
+        ((Component)SceneWiring.Get(failed, "rubyBonusButton")).gameObject.SetActive(false);
+        var modeButton = SceneWiring.Get(Object.FindObjectOfType<GameModeController>(), "buttonItem");
+        ((GameObject)SceneWiring.Get(modeButton, "notificationIcon")).SetActive(false);
         SceneWiring.Set(completed, "rankingBackgrounds", new[] { new Sprite("First"), new Sprite("Second"), new Sprite("Third"), new Sprite("Other") });
         SceneWiring.Set(Object.FindObjectOfType<ObjectPooler>(), "pooledObjectTemplates", Prefabs.Templates(w));
+    }
+
+    // The content holds items of the default size; the view shows part of them.
+    static void SetScroll(ScrollRect scroll, RectTransform content, Vector2 viewItems, Vector2 contentItems)
+    {
+        scroll.content = content;
+        var item = content.sizeDelta;
+        ((RectTransform)scroll.transform).sizeDelta = Vector2.Scale(item, viewItems);
+        content.sizeDelta = Vector2.Scale(item, contentItems);
     }
 
     static void BuildUI(SceneWiring w, Camera camera)
@@ -135,6 +159,8 @@ public static class GameScene
         {
             var item = w.Make<Button>(button, settingsPanel.transform);
             item.gameObject.AddComponent<Animator>();
+            ((RectTransform)item.transform).sizeDelta = Vector2.zero;
+            item.gameObject.SetActive(false);
             SceneWiring.Set(settingsPanel, button, item.transform);
         }
         w.Make<TapToStart>("TapToStart", start.transform);

@@ -285,7 +285,9 @@ public static class Prefabs
             particles.AddComponent<ParticleSystemRenderer>();
             SceneWiring.Set(car, name, particles.AddComponent<ParticleSystem>());
         }
-        SceneWiring.Set(car, "carTrail", Point("CarTrail", go.transform, new Vector2(0, -0.5f), 0).gameObject.AddComponent<TrailRenderer>());
+        var carTrail = Point("CarTrail", go.transform, new Vector2(0, -0.5f), 0).gameObject.AddComponent<TrailRenderer>();
+        carTrail.time = 0.3f;
+        SceneWiring.Set(car, "carTrail", carTrail);
         SceneWiring.Set(car, "playerPointer", Art("PlayerPointer", go.transform, new Vector2(0, 1f)));
         var driverName = new GameObject("DriverName", typeof(RectTransform));
         driverName.transform.SetParent(go.transform, false);
