@@ -56,7 +56,7 @@ public class HostConsole
                 output.WriteLine(Help);
                 break;
         }
-        return !EngineLoop.QuitRequested;
+        return true;
     }
 
     // "Name#n": the n-th (from 1) active component whose type is named Name.
@@ -81,11 +81,7 @@ public class HostConsole
             .First(m => m.Name == name && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
         var parameters = method.GetParameters();
         var values = parameters.Select((p, i) => i < args.Length ? ConvertArg(args[i], p.ParameterType) : p.DefaultValue).ToArray();
-        var result = method.Invoke(component, values);
-        if (result is System.Collections.IEnumerator routine && component is MonoBehaviour behaviour)
-        {
-            behaviour.StartCoroutine(routine);
-        }
+        method.Invoke(component, values);
     }
 
     static object ConvertArg(string text, Type type)

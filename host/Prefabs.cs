@@ -264,7 +264,6 @@ public static class Prefabs
         go.AddComponent<SpriteRenderer>().sprite = new Sprite("Car");
         var body = go.AddComponent<Rigidbody2D>();
         body.bodyType = RigidbodyType2D.Dynamic;
-        body.gravityScale = 0;
         go.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 1f);
         var car = go.AddComponent<Car>();
         SceneWiring.Set(car, "leftWheelPosition", Point("LeftWheel", go.transform, new Vector2(-0.2f, -0.35f), 0));

@@ -24,8 +24,6 @@ public class MoPubAndroid : MoPubBase
     // Consent kept between runs: 0 not asked, 1 granted, -1 revoked.
     public const string ConsentKey = "StandIn.MoPub.Consent";
 
-    private static readonly List<string> pluginAdUnits = new List<string>();
-
     public static bool? IsGdprApplicable => true;
     public static bool ShouldShowConsentDialog => PlayerPrefs.GetInt(ConsentKey, 0) == 0;
     public static bool CanCollectPersonalInfo => PlayerPrefs.GetInt(ConsentKey, 0) == 1;
@@ -36,9 +34,9 @@ public class MoPubAndroid : MoPubBase
         NextFrame(() => MoPubManager.OnSdkInitalizedEvent?.Invoke(sdkConfiguration.AdUnitId));
     }
 
-    public static void LoadBannerPluginsForAdUnits(string[] ids) => pluginAdUnits.AddRange(ids);
-    public static void LoadInterstitialPluginsForAdUnits(string[] ids) => pluginAdUnits.AddRange(ids);
-    public static void LoadRewardedVideoPluginsForAdUnits(string[] ids) => pluginAdUnits.AddRange(ids);
+    public static void LoadBannerPluginsForAdUnits(string[] ids) { }
+    public static void LoadInterstitialPluginsForAdUnits(string[] ids) { }
+    public static void LoadRewardedVideoPluginsForAdUnits(string[] ids) { }
 
     public static void ReportApplicationOpen(string iTunesAppId = null)
     {

@@ -6,19 +6,12 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    // Test hook: set NextPurchasePaid from test code to have the next purchase paid (then it resets).
-    public static class StoreStandIn
-    {
-        public static bool NextPurchasePaid;
-    }
-
     public enum ProductType { Consumable, NonConsumable, Subscription }
     public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
     public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
     public static class GooglePlay { public const string Name = "GooglePlay"; }
-    public static class AppleAppStore { public const string Name = "AppleAppStore"; }
     public static class MacAppStore { public const string Name = "MacAppStore"; }
 
     public interface IPurchasingModule { }
@@ -105,8 +98,8 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
         public bool availableToPurchase => true;
-        public string receipt { get; internal set; }
-        public string transactionID { get; internal set; }
+        public string receipt { get; }
+        public string transactionID { get; }
         public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 
@@ -123,11 +116,6 @@ namespace UnityEngine.Purchasing
 
     public class PurchaseEventArgs
     {
-        internal PurchaseEventArgs(Product product)
-        {
-            purchasedProduct = product;
-        }
-
         public Product purchasedProduct { get; }
     }
 
@@ -161,7 +149,6 @@ namespace UnityEngine.Purchasing
         private class StandInController : IStoreController
         {
             private readonly IStoreListener listener;
-            private int transactionCount;
 
             public StandInController(IStoreListener listener, ProductCollection products)
             {
@@ -173,19 +160,8 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(Product product)
             {
-                if (!StoreStandIn.NextPurchasePaid)
-                {
-                    Debug.Log("Store: purchase refused " + product.definition.id);
-                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                    return;
-                }
-
-                StoreStandIn.NextPurchasePaid = false;
-                transactionCount++;
-                product.transactionID = "standin-" + transactionCount;
-                product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"\"}";
-                Debug.Log("Store: purchase paid " + product.definition.id);
-                listener.ProcessPurchase(new PurchaseEventArgs(product));
+                Debug.Log("Store: purchase refused " + product.definition.id);
+                listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
             }
         }
 

@@ -10,10 +10,8 @@ namespace TMPro
         public int linkTextfirstCharacterIndex;
         public int linkTextLength;
         internal string id;
-        internal string linkText;
 
         public string GetLinkID() => id;
-        public string GetLinkText() => linkText;
     }
 
     public class TMP_TextInfo
@@ -49,8 +47,7 @@ namespace TMPro
                     {
                         id = openId,
                         linkTextfirstCharacterIndex = openLink,
-                        linkTextLength = visible.Length - openLink,
-                        linkText = visible.ToString(openLink, visible.Length - openLink)
+                        linkTextLength = visible.Length - openLink
                     });
                     openLink = -1;
                 }

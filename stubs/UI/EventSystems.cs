@@ -26,7 +26,6 @@ namespace UnityEngine.EventSystems
         public enum InputButton { Left, Right, Middle }
 
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
         public InputButton button { get; set; }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }

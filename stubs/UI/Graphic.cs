@@ -9,16 +9,11 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private bool m_RaycastTarget = true;
         [System.NonSerialized] private readonly List<UIVertex> vertices = new List<UIVertex>();
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public Canvas canvas => gameObject.GetComponentInParent<Canvas>();
         public RectTransform rectTransform => transform as RectTransform;
-
-        // The vertices of the last rebuild: the rect's four corners in the graphic's colour, after the mesh effects.
-        internal IReadOnlyList<UIVertex> vertexList => vertices;
 
         public virtual void SetVerticesDirty()
         {

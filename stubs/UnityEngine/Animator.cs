@@ -18,7 +18,6 @@ namespace UnityEngine
         public void ResetTrigger(string name) => bools[name] = false;
 
         public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
-        public int GetInteger(string name) => ints.TryGetValue(name, out int v) ? v : 0;
         public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0f;
     }
 }

@@ -7,23 +7,15 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string identifier => "com.example.game";
-        public static bool isEditor => false;
         public static int targetFrameRate { get; set; } = -1;
 
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
-
-        public static void Quit()
-        {
-            Debug.Log("Application.Quit");
-            EngineLoop.QuitRequested = true;
-        }
     }
 
     public static class Screen
     {
         public static int width => 1080;
         public static int height => 1920;
-        public static float dpi => 420f;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 

@@ -16,16 +16,13 @@ namespace UnityEngine
         [SerializeField] private float m_Volume = 1f;
         [SerializeField] private float m_Pitch = 1f;
         [SerializeField] private bool m_Loop;
-        [SerializeField] private bool m_Mute;
         [System.NonSerialized] private bool playing;
         [System.NonSerialized] private float startedAt;
 
         public AudioClip clip { get => m_Clip; set => m_Clip = value; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get => m_Output; set => m_Output = value; }
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
-        public float pitch { get => m_Pitch; set => m_Pitch = value; }
         public bool loop { get => m_Loop; set => m_Loop = value; }
-        public bool mute { get => m_Mute; set => m_Mute = value; }
 
         // Playing from Play until Stop/Pause, or until a non-looping clip's length has passed.
         public bool isPlaying

@@ -19,7 +19,6 @@ namespace UnityEngine
         public static event Action<string> Logged;
 
         public static void Log(object message) => Write(message?.ToString() ?? "Null");
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Write("Warning: " + (message?.ToString() ?? "Null"));
         public static void LogError(object message) => Write("Error: " + (message?.ToString() ?? "Null"));
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop. These are the host's entry points into the engine stand-in: Reset, Step, Run, LoadFirstScene, Pause, Quit.
+// Stand-in for Unity's player loop. These are the host's entry points into the engine stand-in: Reset, Step, Run, LoadFirstScene, Quit.
 using System;
 using UnityEngine.SceneManagement;
 
@@ -7,9 +7,6 @@ namespace UnityEngine
     public static class EngineLoop
     {
         public const float FrameTime = 1f / 60f;
-
-        // Set by Application.Quit; the host may end its loop on it.
-        public static bool QuitRequested { get; internal set; }
 
         // A fresh engine: no objects, pending calls, coroutines, time, input or loaded scene (PlayerPrefs stay).
         public static void Reset()
@@ -22,7 +19,6 @@ namespace UnityEngine
             Input.Reset();
             SceneManager.Reset();
             Social.Reset();
-            QuitRequested = false;
         }
 
         // One frame of 1/60 s in Unity's order.
@@ -60,14 +56,11 @@ namespace UnityEngine
         public static void Run(float seconds)
         {
             int frames = (int)Math.Round(seconds / FrameTime);
-            for (int i = 0; i < frames && !QuitRequested; i++) Step();
+            for (int i = 0; i < frames; i++) Step();
         }
 
         // Loads a scene through the registered builder at once (the first scene of a run).
         public static void LoadFirstScene(string name) => SceneManager.LoadNow(name, LoadSceneMode.Single);
-
-        // OnApplicationPause(paused) on every active behaviour, as when the app goes to or from the background.
-        public static void Pause(bool paused) => Engine.Broadcast("OnApplicationPause", paused, true);
 
         // OnApplicationQuit on every active behaviour.
         public static void Quit() => Engine.Broadcast("OnApplicationQuit");

@@ -1,11 +1,11 @@
-// Stand-in for UnityEngine.Input: the host sets the mouse (one finger) state; the player loop turns changes into per-frame down/up.
+// Stand-in for UnityEngine.Input: the host sets the mouse (one finger) state; the player loop turns a press into a per-frame down.
 namespace UnityEngine
 {
     public enum KeyCode { None = 0, T = 116, U = 117 }
 
     public static class Input
     {
-        static bool held, pressPending, releasePending, downThisFrame, upThisFrame;
+        static bool held, pressPending, downThisFrame;
 
         public static Vector3 mousePosition { get; set; }
         public static bool simulateMouseWithTouches { get; set; } = true;
@@ -16,24 +16,21 @@ namespace UnityEngine
             if (down == held) return;
             held = down;
             if (down) pressPending = true;
-            else releasePending = true;
         }
 
         public static bool GetMouseButton(int button) => button == 0 && (held || downThisFrame);
         public static bool GetMouseButtonDown(int button) => button == 0 && downThisFrame;
-        public static bool GetMouseButtonUp(int button) => button == 0 && upThisFrame;
         public static bool GetKeyDown(KeyCode key) => false;
 
         internal static void BeginFrame()
         {
             downThisFrame = pressPending;
-            upThisFrame = releasePending;
-            pressPending = releasePending = false;
+            pressPending = false;
         }
 
         internal static void Reset()
         {
-            held = pressPending = releasePending = downThisFrame = upThisFrame = false;
+            held = pressPending = downThisFrame = false;
             mousePosition = Vector3.zero;
             simulateMouseWithTouches = true;
         }

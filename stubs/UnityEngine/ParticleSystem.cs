@@ -5,7 +5,6 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        [SerializeField] private float m_RateOverTime = 10f;
         [SerializeField] private float m_RateOverDistance;
         [SerializeField] private bool m_EmissionEnabled = true;
         [System.NonSerialized] private bool playing;
@@ -24,7 +23,6 @@ namespace UnityEngine
             internal EmissionModule(ParticleSystem system) { this.system = system; }
 
             public bool enabled { get => system.m_EmissionEnabled; set => system.m_EmissionEnabled = value; }
-            public MinMaxCurve rateOverTime { get => system.m_RateOverTime; set => system.m_RateOverTime = value.constant; }
             public MinMaxCurve rateOverDistance { get => system.m_RateOverDistance; set => system.m_RateOverDistance = value.constant; }
         }
 

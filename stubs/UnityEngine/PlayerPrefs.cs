@@ -56,12 +56,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { Remove(key); Data.floats[key] = value; Save(); }
         public static void SetString(string key, string value) { Remove(key); Data.strings[key] = value; Save(); }
 
-        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-
-        public static void DeleteKey(string key) { Remove(key); Save(); }
-
-        public static void DeleteAll() { store = new Store(); Save(); }
-
         static void Remove(string key)
         {
             Data.ints.Remove(key);

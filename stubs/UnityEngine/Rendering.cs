@@ -6,13 +6,11 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        [SerializeField] private bool m_Orthographic = true;
         [SerializeField] private float m_OrthographicSize = 5f;
         [SerializeField] private Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         [SerializeField] private float m_Depth;
         [SerializeField] private RenderTexture m_TargetTexture;
 
-        public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
         public float depth { get => m_Depth; set => m_Depth = value; }
@@ -51,13 +49,6 @@ namespace UnityEngine
             return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 p)
-        {
-            float h = 2f * m_OrthographicSize;
-            var local = new Vector3((p.x / pixelWidth - 0.5f) * h * aspect, (p.y / pixelHeight - 0.5f) * h, p.z);
-            return transform.position + transform.rotation * local;
-        }
-
         public void Render() { }
     }
 
@@ -74,7 +65,6 @@ namespace UnityEngine
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
         public int sortingLayerID { get => m_SortingLayerID; set => m_SortingLayerID = value; }
         public Material material { get => m_Material; set => m_Material = value; }
-        public Material sharedMaterial { get => m_Material; set => m_Material = value; }
 
         // Layer names get ids in the order first seen; "Default" is 0.
         public string sortingLayerName
@@ -98,14 +88,10 @@ namespace UnityEngine
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private Vector2 m_Size = Vector2.one;
-        [SerializeField] private bool m_FlipX;
-        [SerializeField] private bool m_FlipY;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
         public Vector2 size { get => m_Size; set => m_Size = value; }
-        public bool flipX { get => m_FlipX; set => m_FlipX = value; }
-        public bool flipY { get => m_FlipY; set => m_FlipY = value; }
     }
 
     public class TrailRenderer : Renderer
@@ -113,12 +99,10 @@ namespace UnityEngine
         [SerializeField] private float m_Time = 5f;
         [SerializeField] private Color m_StartColor = Color.white;
         [SerializeField] private Color m_EndColor = Color.white;
-        [SerializeField] private bool m_Emitting = true;
 
         public float time { get => m_Time; set => m_Time = value; }
         public Color startColor { get => m_StartColor; set => m_StartColor = value; }
         public Color endColor { get => m_EndColor; set => m_EndColor = value; }
-        public bool emitting { get => m_Emitting; set => m_Emitting = value; }
 
         public void Clear() { }
     }
@@ -130,7 +114,6 @@ namespace UnityEngine
         [SerializeField] private Mesh m_Mesh;
 
         public Mesh mesh { get => m_Mesh; set => m_Mesh = value; }
-        public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
     }
 
     public sealed class Mesh : Object

@@ -13,16 +13,10 @@ namespace UnityEngine
         [SerializeField] private float m_Mass = 1f;
         [SerializeField] private float m_Drag;
         [SerializeField] private float m_AngularDrag;
-        [SerializeField] private float m_GravityScale = 1f;
         [SerializeField] private bool m_Simulated = true;
 
         public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
         public float angularVelocity { get => m_AngularVelocity; set => m_AngularVelocity = value; }
-        public float mass { get => m_Mass; set => m_Mass = value; }
-        public float drag { get => m_Drag; set => m_Drag = value; }
-        public float angularDrag { get => m_AngularDrag; set => m_AngularDrag = value; }
-        public float gravityScale { get => m_GravityScale; set => m_GravityScale = value; }
-        public bool simulated { get => m_Simulated; set => m_Simulated = value; }
 
         public RigidbodyType2D bodyType
         {
@@ -36,12 +30,6 @@ namespace UnityEngine
                     m_AngularVelocity = 0f;
                 }
             }
-        }
-
-        public bool isKinematic
-        {
-            get => m_BodyType == RigidbodyType2D.Kinematic;
-            set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
         }
 
         public Vector2 position

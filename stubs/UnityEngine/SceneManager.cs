@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
     }
 }
 
@@ -46,7 +45,6 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCount => loaded.Count;
         public static Scene GetSceneAt(int index) => new Scene(loaded[index]);
-        public static Scene GetActiveScene() => new Scene(activeScene);
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 

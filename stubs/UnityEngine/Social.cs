@@ -5,11 +5,7 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
 {
-    public interface IUserProfile
-    {
-        string userName { get; }
-        string id { get; }
-    }
+    public interface IUserProfile { }
 
     public interface ILocalUser : IUserProfile
     {
@@ -24,8 +20,6 @@ namespace UnityEngine
     {
         sealed class LocalUser : ILocalUser
         {
-            public string userName => "Player";
-            public string id => "local";
             public bool authenticated { get; private set; }
 
             public void Authenticate(Action<bool> callback)

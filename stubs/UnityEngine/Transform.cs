@@ -82,8 +82,6 @@ namespace UnityEngine
             return new Quaternion(q.x * sy * sz, q.y * sx * sz, q.z * sx * sy, q.w);
         }
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
         public void Rotate(Vector3 eulers) => localRotation = m_LocalRotation * Quaternion.Euler(eulers);
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
@@ -122,19 +120,6 @@ namespace UnityEngine
             Engine.Sync(gameObject);
         }
 
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public void SetSiblingIndex(int index)
-        {
-            if (parentT == null) return;
-            List<Transform> list = parentT.children;
-            list.Remove(this);
-            list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
-        }
-
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         // A child by name, or by a path of names "a/b".
@@ -152,13 +137,9 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        [SerializeField] private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        [SerializeField] private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         [SerializeField] private Vector2 m_SizeDelta = new Vector2(100, 100);
         [SerializeField] private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
-        public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
-        public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
         public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
 

@@ -12,8 +12,6 @@ namespace UnityEngine
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
 
-        public static Matrix4x4 zero => new Matrix4x4();
-
         public static Matrix4x4 identity
         {
             get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1; return m; }
@@ -69,64 +67,7 @@ namespace UnityEngine
         public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
         public static Matrix4x4 Rotate(Quaternion q) => TRS(Vector3.zero, q, Vector3.one);
-        public static Matrix4x4 Translate(Vector3 v) => TRS(v, Quaternion.identity, Vector3.one);
         public static Matrix4x4 Scale(Vector3 v) => TRS(Vector3.zero, Quaternion.identity, v);
-
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            Vector3 r = MultiplyPoint3x4(p);
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            return r / w;
-        }
-
-        public Vector3 MultiplyPoint3x4(Vector3 p)
-        {
-            return new Vector3(
-                m00 * p.x + m01 * p.y + m02 * p.z + m03,
-                m10 * p.x + m11 * p.y + m12 * p.z + m13,
-                m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
-        public Matrix4x4 inverse => Inverse(this);
-
-        // Gauss-Jordan elimination with partial pivoting; a singular matrix gives zero, as in Unity.
-        public static Matrix4x4 Inverse(Matrix4x4 m)
-        {
-            double[,] a = new double[4, 8];
-            for (int r = 0; r < 4; r++)
-            {
-                for (int c = 0; c < 4; c++) a[r, c] = m[r, c];
-                a[r, 4 + r] = 1;
-            }
-            for (int col = 0; col < 4; col++)
-            {
-                int pivot = col;
-                for (int r = col + 1; r < 4; r++)
-                    if (Math.Abs(a[r, col]) > Math.Abs(a[pivot, col])) pivot = r;
-                if (Math.Abs(a[pivot, col]) < 1e-12) return zero;
-                for (int c = 0; c < 8; c++) (a[col, c], a[pivot, c]) = (a[pivot, c], a[col, c]);
-                double p = a[col, col];
-                for (int c = 0; c < 8; c++) a[col, c] /= p;
-                for (int r = 0; r < 4; r++)
-                {
-                    if (r == col) continue;
-                    double f = a[r, col];
-                    for (int c = 0; c < 8; c++) a[r, c] -= f * a[col, c];
-                }
-            }
-            Matrix4x4 result = new Matrix4x4();
-            for (int r = 0; r < 4; r++)
-                for (int c = 0; c < 4; c++) result[r, c] = (float)a[r, 4 + c];
-            return result;
-        }
 
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
