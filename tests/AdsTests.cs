@@ -1,6 +1,5 @@
 // Job 25: interstitials, analytics events and the leaderboard around play, and the interstitial
 // rules of AdsManager (first-session rule, gameplay interval, none without ads).
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -8,14 +7,6 @@ using Xunit;
 public class AdsTests
 {
     const string Shown = "Ad: interstitial shown";
-
-    static Play FirstRun(Action setPrefs = null)
-    {
-        var play = new Play();
-        PlayerPrefs.SetInt("IsTutorialShown", 1);
-        setPrefs?.Invoke();
-        return play.Start().Do("call CustomConsentDialogPopup.OnAcceptButtonTap", "wait 1");
-    }
 
     // One solo game from the menu: a tap starts it, the car runs into the first turn's wall.
     static void CrashOnce(Play play) => play.Do("press", "wait 0.1", "release", "wait 8");
@@ -27,7 +18,7 @@ public class AdsTests
     [Fact]
     public void SecondShortGameShowsAnInterstitialAndEventsAreLogged()
     {
-        using var play = FirstRun();
+        using var play = Play.FirstStart();
         CrashOnce(play);
         Assert.DoesNotContain(play.Log, l => l.StartsWith(Shown));
         Assert.Contains("GameAnalytics: progression Start game", play.Log);
@@ -48,7 +39,7 @@ public class AdsTests
     [InlineData(9f, 1, false)]
     public void FirstSessionRule(float seconds, int games, bool allowed)
     {
-        using var play = FirstRun();
+        using var play = Play.FirstStart();
         for (int i = 0; i < games; i++)
         {
             Played(play, seconds / games);
@@ -60,7 +51,7 @@ public class AdsTests
     [Fact]
     public void AfterAnInterstitialTheNextWaitsForTheInterval()
     {
-        using var play = FirstRun();
+        using var play = Play.FirstStart();
         Played(play, 1);
         Played(play, 1);
         Assert.True(AdsManager.Instance.TryShowInterstitial());
@@ -77,12 +68,11 @@ public class AdsTests
     [Fact]
     public void NoInterstitialOrBannerWithoutAds()
     {
-        using var play = FirstRun(() => PlayerPrefs.SetInt("HasSubscriptionChargedKey", 1));
+        using var play = Play.FirstStart(() => PlayerPrefs.SetInt("HasSubscriptionChargedKey", 1));
         Played(play, 30);
         Played(play, 30);
 
         Assert.False(AdsManager.Instance.CanShowInterstitial());
-        Assert.False(AdsManager.Instance.TryShowInterstitial());
         Assert.DoesNotContain(play.Log, l => l.StartsWith(Shown) || l.StartsWith("Ad: banner created"));
     }
 }

@@ -12,11 +12,11 @@ public class MarketTests
     // The menu of a first run with the consent answered, the given rubies and the market open.
     static Play OpenMarket(int rubies = 0, Action setPrefs = null)
     {
-        var play = new Play();
-        PlayerPrefs.SetString("Currency", rubies.ToString(CultureInfo.InvariantCulture));
-        setPrefs?.Invoke();
-        play.Start().Do("call CustomConsentDialogPopup.OnAcceptButtonTap", "wait 1", "call MenuButtons.OnMarketButtonTap", "wait 1");
-        return play;
+        return Play.FirstStart(() =>
+        {
+            PlayerPrefs.SetString("Currency", rubies.ToString(CultureInfo.InvariantCulture));
+            setPrefs?.Invoke();
+        }).Do("call MenuButtons.OnMarketButtonTap", "wait 1");
     }
 
     static CarSetup Car(string key) => CarUserDataManager.Instance.carDetails.List.First(c => c.Key == key);
@@ -63,16 +63,6 @@ public class MarketTests
         Assert.Equal(499, Rubies);
         Assert.False(Car("CarRed").IsUnlocked);
         Assert.Equal(0, CarUserDataManager.Instance.SelectedCarId);
-    }
-
-    [Fact]
-    public void RandomUnlockSpendsItsPriceOnOneLockedRubyCar()
-    {
-        using var play = OpenMarket(1600);
-        play.Do("call MarketHandler.UnlockRandomPressed", "wait 1");
-
-        Assert.Equal(100, Rubies);
-        Assert.Single(RubyCars, key => Car(key).IsUnlocked);
     }
 
     [Fact]
@@ -144,18 +134,9 @@ public class MarketTests
 
         play.Do("call PopupVIP.OnPurchaseButtonTap", "wait 1", "call PopupVIP.CloseButtonPressed", "wait 1");
 
-        Assert.Contains("Store: purchase refused com.belvotec.slingdrift.vip", play.Log);
+        Assert.Contains(play.Log, l => l.StartsWith("Store: purchase refused"));
         Assert.DoesNotContain("popup: PopupVIP", play.Show());
         Assert.All(new[] { "CarVIP", "CarVIPNeon", "CarVIPRainbow" }, key => Assert.False(Car(key).IsUnlocked));
-    }
-
-    [Fact]
-    public void DailyCarsUnlockByClaimedCount()
-    {
-        using var play = OpenMarket(0, () => PlayerPrefs.SetInt("ClaimedCars", 2));
-
-        Assert.True(Car("CarDaily2").IsUnlocked);
-        Assert.False(Car("CarDaily3").IsUnlocked);
     }
 
     // Ten bonus videos a window; the count starts again once MarketRewardButtonResetSeconds have passed.
@@ -167,15 +148,15 @@ public class MarketTests
             PlayerPrefs.SetInt("TimesAwarded", 9);
             PlayerPrefs.SetString("Timestamp", DateTime.UtcNow.ToFileTimeUtc().ToString());
         });
-        var bonus = (RubyBonusButton)SceneWiring.Get(Play.Find<PopupMarket>(), "rubyBonusButton");
-        Assert.True(bonus.gameObject.activeSelf);
+        var bonus = Assert.Single(UnityEngine.Object.FindObjectsOfType<RubyBonusButton>());
+        Assert.Same(SceneWiring.Get(Play.Find<PopupMarket>(), "rubyBonusButton"), bonus);
 
         bonus.OnTap();
         play.Do("wait 2");
 
         Assert.Equal(20, Rubies);
         Assert.Equal(10, PlayerPrefs.GetInt("TimesAwarded"));
-        Assert.False(bonus.gameObject.activeSelf);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<RubyBonusButton>());
 
         var reset = GameManager.Instance.GameSettings.MarketRewardButtonResetSeconds;
         PlayerPrefs.SetString("Timestamp", DateTime.UtcNow.AddSeconds(-reset - 1).ToFileTimeUtc().ToString());

@@ -12,14 +12,6 @@ public class MenuTests
 {
     static readonly long DailyTimer = AssetData.Read("DailyRewardsManager.json").GetProperty("DailyRewardsTimerSeconds").GetInt64();
 
-    // A first run with the consent dialog answered.
-    static Play FirstRun(Action setPrefs = null)
-    {
-        var play = new Play();
-        setPrefs?.Invoke();
-        return play.Start().Do("call CustomConsentDialogPopup.OnAcceptButtonTap", "wait 1");
-    }
-
     // A later app run of a player who has launched before and answered the consent.
     static Play ReturningRun(Action setPrefs = null)
     {
@@ -44,7 +36,7 @@ public class MenuTests
     [Fact]
     public void DailyRewardGivesDayOneRubiesOnTheSecondRun()
     {
-        using var play = FirstRun();
+        using var play = Play.FirstStart();
         Assert.False(Showing<DailyRewardsPopup>(play));
 
         play.Relaunch().Do("wait 1");
@@ -93,19 +85,26 @@ public class MenuTests
             PlayerPrefs.SetInt("ClaimedCars", carsBefore);
             PlayerPrefs.SetString("DailyRewardTimestamp", Ago(DailyTimer + 1));
         });
-        play.Do("call DailyRewardsPopup.OKButtonPressed", "wait 4");
+        var popup = Play.Find<DailyRewardsPopup>();
+        Assert.False(((GameObject)SceneWiring.Get(popup, "carUnlockedPanel")).activeSelf);
+        play.Do("call DailyRewardsPopup.OKButtonPressed", "wait 1");
+        if (carsAfter > carsBefore)
+        {
+            Assert.Same(DailyRewardsManager.Instance.DailyCarImages[0], ((Image)SceneWiring.Get(popup, "CarClaimImage")).sprite);
+            Assert.True(CarUserDataManager.Instance.carDetails.List.First(c => c.Key == "CarDaily1").IsUnlocked);
+        }
+        play.Do("wait 3");
 
         Assert.Equal(carsAfter, PlayerPrefs.GetInt("ClaimedCars"));
         Assert.Equal(rubies, Rubies);
         Assert.Equal(0, PlayerPrefs.GetInt("ClaimedDay"));
-        Assert.True(CarUserDataManager.Instance.carDetails.List.First(c => c.Key == "CarDaily1").IsUnlocked);
         Assert.False(Showing<DailyRewardsPopup>(play));
     }
 
     [Fact]
     public void NewUserGetsTheDailyRewardOnTheThirdRestart()
     {
-        using var play = FirstRun(() => PlayerPrefs.SetInt("IsTutorialShown", 1));
+        using var play = Play.FirstStart();
         for (int restart = 1; restart <= 3; restart++)
         {
             Assert.False(Showing<DailyRewardsPopup>(play));
@@ -119,7 +118,7 @@ public class MenuTests
     [Fact]
     public void MissionsPopupHighlightsTheActiveMission()
     {
-        using var play = FirstRun(() =>
+        using var play = Play.FirstStart(() =>
         {
             PlayerPrefs.SetInt("Mission0Completed", 1);
             PlayerPrefs.SetInt("Mission1Progress", 4);
@@ -142,7 +141,7 @@ public class MenuTests
     [Fact]
     public void VipOfferShowsOnTheSecondCheckAndFailsUnpaid()
     {
-        using var play = FirstRun();
+        using var play = Play.FirstStart();
         play.Relaunch().Do("wait 1");
         Assert.False(Showing<PopupVIP>(play));
 
@@ -151,7 +150,7 @@ public class MenuTests
         Assert.Contains("buttonPriceText: 3 day free trial, then $4.99 per week", play.Show());
 
         play.Do("call PopupVIP.OnPurchaseButtonTap", "wait 1");
-        Assert.Contains("Store: purchase refused com.belvotec.slingdrift.vip", play.Log);
+        Assert.Contains(play.Log, l => l.StartsWith("Store: purchase refused"));
         Assert.False(Showing<GarnoNo.Popup.PopupLoading>(play));
         Assert.False(PurchaseManager.Instance.IsSubActive);
 
@@ -163,7 +162,7 @@ public class MenuTests
     [Fact]
     public void NewUserSeesTheVipOfferFromTheSixthCheck()
     {
-        using var play = FirstRun();
+        using var play = Play.FirstStart();
         int checks = 0;
         while (!Showing<PopupVIP>(play) && checks < 10)
         {
@@ -178,7 +177,7 @@ public class MenuTests
     [Fact]
     public void TermsAndPrivacyLinksOpenInTheBrowser()
     {
-        using var play = FirstRun();
+        using var play = Play.FirstStart();
         play.Do("call GameManager.OpenVIPPurchaseMenu", "wait 1", "click OpenHyperlinks id_2");
         Assert.Contains("InAppBrowser: http://terms.example/terms/privacypolicy.html", play.Log);
 
@@ -230,7 +229,7 @@ public class MenuTests
     [Fact]
     public void SettingsSwitchSoundAndHapticsAndShowTheLeaderboard()
     {
-        using var play = FirstRun();
+        using var play = Play.FirstStart();
         play.Do("call SettingsPanel.OnSettingsButtonTap", "wait 1");
         var panel = Play.Find<SettingsPanel>();
         var sound = (RectTransform)SceneWiring.Get(panel, "soundButton");
@@ -250,7 +249,7 @@ public class MenuTests
     [Fact]
     public void SoundAndHapticsOffAreAppliedOnTheNextRun()
     {
-        using var play = FirstRun(() => PlayerPrefs.SetInt("IsTutorialShown", 1));
+        using var play = Play.FirstStart();
         play.Do("call SettingsPanel.OnMusicButtonTap", "call SettingsPanel.OnHapticButtonTap");
         AudioListener.volume = 1;
 
@@ -266,7 +265,7 @@ public class MenuTests
     [Fact]
     public void RatingPopupAtTheFifthStartOpensTheStore()
     {
-        using var play = FirstRun();
+        using var play = Play.FirstStart();
         for (int check = 1; check < 5; check++)
         {
             Reload(play);

@@ -16,9 +16,7 @@ public class MissionsTests
     [Fact]
     public void ScoreMissionCountsEachRunAloneAndCompletesAtTheEndOfTheGameThatReachesIt()
     {
-        using var play = new Play();
-        PlayerPrefs.SetInt("IsTutorialShown", 1);
-        play.Start().Do("call CustomConsentDialogPopup.OnAcceptButtonTap", "wait 0.5");
+        using var play = Play.FirstStart();
 
         Run(play, 3);
         Assert.Equal(0, PlayerPrefs.GetInt("Mission0Completed"));

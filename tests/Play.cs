@@ -53,6 +53,19 @@ public class Play : IDisposable
         return this;
     }
 
+    // A first start of the app: the tutorial seen unless told otherwise, the given kept values,
+    // and the consent dialog accepted.
+    public static Play FirstStart(Action setPrefs = null, bool tutorialSeen = true)
+    {
+        var play = new Play();
+        if (tutorialSeen)
+        {
+            PlayerPrefs.SetInt("IsTutorialShown", 1);
+        }
+        setPrefs?.Invoke();
+        return play.Start().Do("call CustomConsentDialogPopup.OnAcceptButtonTap", "wait 1");
+    }
+
     // Quits and starts the app again; kept values stay.
     public Play Relaunch()
     {

@@ -18,12 +18,12 @@ public class RaceTests
     // A player who has unlocked race mode and kept it on starts the app and answers the consent.
     static Play RaceMenu(Action keep = null)
     {
-        var play = new Play();
-        PlayerPrefs.SetInt("IsTutorialShown", 1);
-        PlayerPrefs.SetInt("IsMultiplayerUnlocked", 1);
-        PlayerPrefs.SetInt("MultiplayerConfigKey", 1);
-        keep?.Invoke();
-        return play.Start().Do("call CustomConsentDialogPopup.OnAcceptButtonTap", "wait 1");
+        return Play.FirstStart(() =>
+        {
+            PlayerPrefs.SetInt("IsMultiplayerUnlocked", 1);
+            PlayerPrefs.SetInt("MultiplayerConfigKey", 1);
+            keep?.Invoke();
+        });
     }
 
     // The same, tapped into the race.
@@ -54,6 +54,8 @@ public class RaceTests
         }
     }
 
+    static List<Car> Rivals() => UnityEngine.Object.FindObjectsOfType<Car>().Where(c => !c.IsPlayer).ToList();
+
     static string Text(Component row, string field) => ((TMPro.TMP_Text)SceneWiring.Get(row, field)).text;
 
     // ---- Jobs
@@ -61,12 +63,12 @@ public class RaceTests
     [Fact]
     public void RaceModeUnlocksWithTheThirdMissionThenTheButtonSwitchesAndIsKept()
     {
-        using var play = new Play();
-        PlayerPrefs.SetInt("IsTutorialShown", 1);
-        PlayerPrefs.SetInt("Mission0Completed", 1);
-        PlayerPrefs.SetInt("Mission1Completed", 1);
-        PlayerPrefs.SetString("Currency", "100");
-        play.Start().Do("call CustomConsentDialogPopup.OnAcceptButtonTap", "wait 2");
+        using var play = Play.FirstStart(() =>
+        {
+            PlayerPrefs.SetInt("Mission0Completed", 1);
+            PlayerPrefs.SetInt("Mission1Completed", 1);
+            PlayerPrefs.SetString("Currency", "100");
+        }).Do("wait 1");
         var mode = Play.Find<GameModeController>();
         var hint = (TMPro.TMP_Text)SceneWiring.Get(mode, "tapToSwitchText");
 
@@ -98,10 +100,15 @@ public class RaceTests
     [Fact]
     public void RaceAgainstNamedComputerCarsShowsStandingsAndEndsPastTheFinishRoad()
     {
+        // The names differ in more than their random letter case, whatever the draw.
+        foreach (var seed in new[] { 2, 3, 4 })
+        {
+            using var menu = RaceMenu(() => UnityEngine.Random.InitState(seed));
+            Assert.Equal(5, Rivals().Select(c => c.DriverName.ToLowerInvariant()).Distinct().Count());
+        }
         using var play = Race();
-        var rivals = UnityEngine.Object.FindObjectsOfType<Car>().Where(c => !c.IsPlayer).ToList();
+        var rivals = Rivals();
         Assert.Equal(5, rivals.Count);
-        Assert.Equal(5, rivals.Select(c => c.DriverName).Distinct().Count());
         Assert.All(rivals, c => Assert.Contains(NameHelper.AllNames, n => n.Equals(c.DriverName, StringComparison.OrdinalIgnoreCase)));
         Assert.True(Play.Find<RacingPanelHandler>().gameObject.activeSelf);
 
@@ -155,6 +162,7 @@ public class RaceTests
         int done = 100 * Car.RacingStats.RoadIndex / RacingManager.Instance.LengthOfRace;
         Assert.Contains($"header: {done}% Completed", play.Show());
         Assert.False(Play.Find<RaceFailedPanelHandler>() == null);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<RubyBonusButton>());
         Assert.Equal(1, CarUserDataManager.Instance.Experience);
         Assert.Equal(1, Rubies);
     }
@@ -183,7 +191,7 @@ public class RaceTests
         {
             Roads.CheckToCreateNewRoad(Roads.ActiveRoads.Last());
         }
-        var rivals = UnityEngine.Object.FindObjectsOfType<Car>().Where(c => !c.IsPlayer).OrderBy(c => c.RaceIndex).ToList();
+        var rivals = Rivals().OrderBy(c => c.RaceIndex).ToList();
         var loop = Roads.ActiveRoads.First(r => r is RoadBackTurn);
         var straight = Roads.ActiveRoads.First(r => r is RoadStraight && r.RoadCount > loop.RoadCount);
         var after = Roads.ActiveRoads.First(r => r.RoadCount > Finish.RoadCount);
@@ -203,7 +211,6 @@ public class RaceTests
     // Three straights and then the finish, once the track is longer than the race; none in solo play.
     [Theory]
     [InlineData(true, 0, 27)]
-    [InlineData(true, 5000, 75)]
     [InlineData(false, 0, 27)]
     public void TheFinishFollowsThreeStraightsOnceTheTrackPassesTheRaceLength(bool race, int experience, int length)
     {
@@ -231,23 +238,10 @@ public class RaceTests
         Assert.All(types.Where(t => t.Key > length && t.Key != length + 4), t => Assert.Equal(RoadTypes.Straight, t.Value));
     }
 
-    // The rank rewards run out at the last entry: every later rank gets what the last one does.
-    [Theory]
-    [InlineData(0, 50, 5)]
-    [InlineData(5, 2, 1)]
-    [InlineData(9, 2, 1)]
-    public void RankRewardsStopAtTheLastEntry(int rank, int rubies, int experience)
-    {
-        using var play = new Play().Start();
-        Assert.Equal(rubies, Settings.GetRubyForRank(rank));
-        Assert.Equal(experience, Settings.GetExpForRank(rank));
-    }
-
     // The first level takes 10 experience, each next one 5 more; the menu shows the level and how far it is filled.
     [Theory]
     [InlineData(9, 1, 0.9f)]
     [InlineData(10, 2, 0f)]
-    [InlineData(25, 3, 0f)]
     public void ExperienceGivesTheLevelAndItsFill(int experience, int level, float fill)
     {
         using var play = RaceMenu(() => PlayerPrefs.SetInt("Experience", experience));

@@ -97,9 +97,7 @@ public class RoadRuleTests
     [Fact]
     public void ThePinLightsForTheTurnOnTheCarsRoadOrTheNextOne()
     {
-        using var play = new Play();
-        PlayerPrefs.SetInt("IsTutorialShown", 1);
-        play.Start().Do("call CustomConsentDialogPopup.OnAcceptButtonTap", "wait 1");
+        using var play = Play.FirstStart();
         var roads = Object.FindObjectOfType<RoadCreator>().ActiveRoads;
         var car = CarFactory.Instance.PlayerCar;
         var firstTurn = roads[4];

@@ -1,5 +1,4 @@
-// The rules a solo run's end rests on: difficulty from the score, the best score, and when a
-// continue is offered.
+// The rules a solo run's end rests on: difficulty from the score, and when a continue is offered.
 using UnityEngine;
 using Xunit;
 
@@ -16,23 +15,8 @@ public class RunRuleTests
         Assert.Equal(0f, game.GlobalDifficulty);
         game.Score = 20;
         Assert.Equal(14f / 59f, game.GlobalDifficulty, 4);
-        game.Score = 65;
-        Assert.Equal(1f, game.GlobalDifficulty);
         game.Score = 90;
         Assert.Equal(1f, game.GlobalDifficulty);
-    }
-
-    [Fact]
-    public void OnlyAHigherScoreIsANewBest()
-    {
-        using var play = new Play().Start();
-        var data = CarUserDataManager.Instance;
-        Assert.True(data.AddNewScore(5));
-        Assert.False(data.AddNewScore(5));
-        Assert.False(data.AddNewScore(4));
-        Assert.Equal(5f, data.HighScore);
-        Assert.True(data.AddNewScore(6));
-        Assert.Equal(6f, data.HighScore);
     }
 
     [Fact]

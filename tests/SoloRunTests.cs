@@ -10,10 +10,7 @@ public class SoloRunTests
     // A player who has seen the tutorial starts the app, answers the consent and taps to start.
     internal static Play Run(Action keep = null)
     {
-        var play = new Play();
-        PlayerPrefs.SetInt("IsTutorialShown", 1);
-        keep?.Invoke();
-        play.Start().Do("call CustomConsentDialogPopup.OnAcceptButtonTap", "wait 1");
+        var play = Play.FirstStart(keep);
         Drive.Start(play);
         return play;
     }
@@ -36,6 +33,7 @@ public class SoloRunTests
         Assert.Null(UnityEngine.Object.FindObjectOfType<HighScoreLine>());
 
         Assert.True(Drive.Turns(play, 3));
+        Assert.True(Vector2.Distance(Camera.main.transform.position, Car.transform.position) < 5f);
         Assert.True(Drive.Crash(play));
         play.Do("wait 1");
 
@@ -121,8 +119,7 @@ public class SoloRunTests
     [Fact]
     public void FirstTurnOfANewPlayerTeachesTapHoldAndRelease()
     {
-        using var play = new Play().Start();
-        play.Do("call CustomConsentDialogPopup.OnAcceptButtonTap", "wait 1");
+        using var play = Play.FirstStart(tutorialSeen: false);
         Drive.Start(play);
         WaitFor(play, () => Time.timeScale == 0f);
         Assert.Contains("tapAndHoldStep", play.Show());
