@@ -78,7 +78,8 @@ public static class GameScene
         w.Finish();
 
         // Art the assets named: blank placeholders.
-        foreach (var car in Object.FindObjectOfType<CarUserDataManager>().carDetails.List)
+        var cars = Object.FindObjectOfType<CarUserDataManager>().carDetails.List;
+        foreach (var car in cars)
         {
             car.Image = new Sprite(car.Key);
             car.PerfectImage = new Sprite(car.Key + "Perfect");
@@ -106,14 +107,15 @@ public static class GameScene
         }
         tutorial.gameObject.SetActive(false);
         ((TextMeshProUGUI)SceneWiring.Get(Object.FindObjectOfType<TapToStart>(), "text")).text = "Tap to start";
-        var market = (PopupMarket)SceneWiring.Get(Object.FindObjectOfType<MenuButtons>(), "marketPopupTemplate");
+        var menu = Object.FindObjectOfType<MenuButtons>();
+        var market = (PopupMarket)SceneWiring.Get(menu, "marketPopupTemplate");
         // One ruby bonus button, the popup's, shared with the handler; the list scrolls its cars in a view four wide.
         var marketHandler = (MarketHandler)SceneWiring.Get(market, "marketHandler");
         Object.DestroyImmediate(((Component)SceneWiring.Get(marketHandler, "rubyBonusButton")).gameObject);
         SceneWiring.Set(marketHandler, "rubyBonusButton", SceneWiring.Get(market, "rubyBonusButton"));
         SetScroll(marketHandler.GetComponent<ScrollRect>(), (RectTransform)SceneWiring.Get(marketHandler, "contentTransform"),
-            new Vector2(4, 1), new Vector2(Object.FindObjectOfType<CarUserDataManager>().carDetails.List.Count, 1));
-        var missions = SceneWiring.Get(Object.FindObjectOfType<MenuButtons>(), "missionsPopupTemplate");
+            new Vector2(4, 1), new Vector2(cars.Count, 1));
+        var missions = SceneWiring.Get(menu, "missionsPopupTemplate");
         SetScroll((ScrollRect)SceneWiring.Get(missions, "scroll"), (RectTransform)SceneWiring.Get(missions, "missionsList"),
             new Vector2(1, 5), new Vector2(1, Object.FindObjectOfType<MissionsManager>().Missions.List.Count));
         var carItem = SceneWiring.Get(marketHandler, "marketButtonTemplate");
@@ -127,8 +129,9 @@ public static class GameScene
             "<link=\"mopub-partners\">its partners</link>, <link=\"tenjin\">Tenjin</link>, <link=\"gameanalytics\">GameAnalytics</link> " +
             "and <link=\"belvotec\">ours</link>.";
         consentText.transform.SetParent(consent.transform, false);
-        var completed = (RaceCompletedPanelHandler)SceneWiring.Get(Object.FindObjectOfType<EndRaceScript>(), "raceCompletedPanel");
-        var failed = SceneWiring.Get(Object.FindObjectOfType<EndRaceScript>(), "raceFailedPanel");
+        var endRace = Object.FindObjectOfType<EndRaceScript>();
+        var completed = (RaceCompletedPanelHandler)SceneWiring.Get(endRace, "raceCompletedPanel");
+        var failed = SceneWiring.Get(endRace, "raceFailedPanel");
         ((Component)SceneWiring.Get(failed, "rubyBonusButton")).gameObject.SetActive(false);
         var modeButton = SceneWiring.Get(Object.FindObjectOfType<GameModeController>(), "buttonItem");
         ((GameObject)SceneWiring.Get(modeButton, "notificationIcon")).SetActive(false);
