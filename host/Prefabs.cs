@@ -199,9 +199,9 @@ public static class Prefabs
         // (Car.DetectAIFlingGuide), so the line lies that far beyond where it should press.
         float slope = radius > 4 ? 2.7f : 2.4f, lift = 0.3f + 0.5f * Mathf.Sqrt(1 + slope * slope);
         Guide("AIFlingGuide", road.transform, new Vector2(-1.8f, startY + lift - 1.7f * slope), new Vector2(0.9f, startY + lift + slope), 0.4f);
-        // Where it lets go, after a short wait of its own: at the early release guide, 22 degrees
-        // before the turn's end; the release guide, 10 degrees before it, stops one that missed it.
-        foreach (var (guide, before) in new[] { ("AIEarlyReleaseGuide", 22f), ("AIReleaseGuide", 10f) })
+        // Where it lets go, after a short wait of its own: at the release guide, 22 degrees before
+        // the turn's end, or on an early release at the early release guide, 34 degrees before it.
+        foreach (var (guide, before) in new[] { ("AIEarlyReleaseGuide", 34f), ("AIReleaseGuide", 22f) })
         {
             Guide(guide, road.transform, pivot + At(end + before) * (radius + 1.5f), pivot + At(end + before) * (radius - 1.5f), 0.4f);
         }

@@ -168,7 +168,7 @@ public class AIControlInput : BaseControlInput
     /// </summary>
     private void DetectReleaseGuide(Car car)
     {
-        bool isCorrect = isEarlyReleasing ? car.DetectAIReleaseGuide() : car.DetectAIEarlyReleaseGuide();
+        bool isCorrect = isEarlyReleasing ? car.DetectAIEarlyReleaseGuide() : car.DetectAIReleaseGuide();
         if (isCorrect)
         {
             currentState = AIStates.Releasing;

@@ -184,7 +184,7 @@ public class AdsManager : MonoSingleton<AdsManager>
         MoPubAndroid.RequestRewardedVideo(_rewardedVideoAdUnits.First(), null, null, null, 99999, 99999, null);
         MoPubManager.OnRewardedVideoLoadedEvent += AdLoaded;
         MoPubManager.OnRewardedVideoClosedEvent += AdRewardDismissed;
-        MoPubManager.OnRewardedVideoExpiredEvent += AdIntersDismissed;
+        MoPubManager.OnRewardedVideoExpiredEvent += AdRewardDismissed;
 
         // The dialog appears only when no game is running or finished, and Tenjin stays opted out
         // until the player answers.
@@ -418,7 +418,6 @@ public class AdsManager : MonoSingleton<AdsManager>
             // The moment the player leaves is saved in PlayerPrefs, so the time away can be
             // measured after the app resumes.
             offGameTimestamp = DateTime.UtcNow;
-            pausedFromAd = true;
         }
         else
         {

@@ -516,7 +516,7 @@ public class Car : PoolableObject
                     rigidbody2d.AddForce(transform.up * roadObj.Force);
                 }
             }
-            else if (!CarUserDataManager.Instance.IsTutorialShown)
+            else if (IsPlayer && !CarUserDataManager.Instance.IsTutorialShown)
             {
                 StartCoroutine(TutorialSequence());
             }

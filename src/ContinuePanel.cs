@@ -26,6 +26,7 @@ public class ContinuePanel : RGMonoBehaviour
         OnGlowFadeUpdate(0);
         
         countdownImage.localScale = Vector3.zero;
+        noThanksButton.transform.localScale = Vector3.one;
         scaleInEase = iTween.EaseType.easeOutBack;
         
         countdownRing.fillAmount = 1;
@@ -115,6 +116,7 @@ public class ContinuePanel : RGMonoBehaviour
         MoPubManager.OnRewardedVideoFailedToPlayEvent -= OnRewardedVideoFailedToPlayEvent;
         MoPubManager.OnRewardedVideoReceivedRewardEvent -= OnRewardedVideoReceivedRewardEvent;
         MoPubManager.OnRewardedVideoClosedEvent -= OnRewardedVideoClosedEvent;
+        MoPubManager.OnRewardedVideoLoadedEvent -= OnRewardedLoaded;
     }
 
     public IEnumerator FadeOut()
@@ -203,6 +205,7 @@ public class ContinuePanel : RGMonoBehaviour
         else
         {
             ShowLoadingPopup();
+            didShowAd = false;
             StartCoroutine(WaitToShowAds());
             MoPubManager.OnRewardedVideoLoadedEvent += OnRewardedLoaded;
         }
@@ -210,6 +213,7 @@ public class ContinuePanel : RGMonoBehaviour
 
     private void OnRewardedLoaded(string obj)
     {
+        isAdInProgress = true;
         AdsManager.Instance.ShowRewarded();
         MoPubManager.OnRewardedVideoLoadedEvent -= OnRewardedLoaded;
         didShowAd = true;

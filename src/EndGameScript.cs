@@ -29,6 +29,7 @@ public class EndGameScript : RGMonoBehaviour
         var t = Vector3.zero;
         currentScoreText.transform.localScale = retryButton.transform.localScale = rubyBonusButton.transform.localScale = bestScoreGroup.transform.localScale = t;
         
+        rubyBonusButton.OnRewardCollected -= OnRewardCollected;
         rubyBonusButton.OnRewardCollected += OnRewardCollected;
         
         yield return new WaitForSeconds(0.2f);

@@ -185,7 +185,7 @@ public class MarketCarItem : RGMonoBehaviour
         float animationTime = GameManager.Instance.GameSettings.CarMarketAnimationTime;
         float timer = Mathf.Lerp(0, animationTime, phasing);
         AnimationCurve curve = GameManager.Instance.GameSettings.CarMarketAnimation;
-        RectTransform rt = itemDetail.Type == CarTypes.RainbowCar ? rainbowCarImage.GetComponent<RectTransform>() : carImage.GetComponent<RectTransform>();
+        RectTransform rt = itemDetail.Type == CarTypes.RainbowCar ? rainbowCarImage.GetComponent<RectTransform>() : itemDetail.Type == CarTypes.NeonCar ? neonCarImage.GetComponent<RectTransform>() : carImage.GetComponent<RectTransform>();
 		Vector2 maxAnimPos = rt.anchoredPosition + Vector2.up * GameManager.Instance.GameSettings.MaxCarAnimationHeight;
 		Vector2 minAnimPos = rt.anchoredPosition;
 

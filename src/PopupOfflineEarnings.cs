@@ -52,7 +52,7 @@ public class PopupOfflineEarnings : PopupBase {
                 amountText.text = result.AbbrivateNum();
             }
             else {
-                amountText.text = result.ToString("#");
+                amountText.text = result.ToString("0");
             }
 
             timer += GarnoNo.TimeManager.DeltaTime;
@@ -62,7 +62,7 @@ public class PopupOfflineEarnings : PopupBase {
         if (WillAbbrivate) {
             amountText.text = endValue.AbbrivateNum();
         } else {
-            amountText.text = endValue.ToString("#");
+            amountText.text = endValue.ToString("0");
         }
         collectButton.interactable = true;
         ShowRoutineFinished();

@@ -312,7 +312,7 @@ public class RacingManager : MonoSingleton<RacingManager>
 
     private void FeverEnd(Car car)
     {
-        iTween.StopByName(gameObject, "FeverAlpha");
+        iTween.StopByName(gameObject, "FeverStart");
         IsFeverMode = false;
 
         iTween.ValueTo(gameObject, iTween.Hash(

@@ -69,6 +69,9 @@ public class RoadCreator : RGMonoBehaviour
         }
 
         ActiveRoads.Clear();
+        lastRoad = null;
+        SpawnedRoadCount = PointCount = currentRoadLevel = spawnedAfterTransitionStart = spawnedAfterTransitionEnd = 0;
+        isInTransition = isScaleDecreased = isRoadHigh = hasAddedFinishRoad = false;
     }
 
     private void SpawnWithType(RoadTypes type)

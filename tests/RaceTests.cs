@@ -169,6 +169,54 @@ public class RaceTests
 
     // ---- Rules
 
+    // A new player's first race: only the player's car teaches the turn, and time runs at its normal
+    // step after it.
+    [Fact]
+    public void OnlyThePlayersCarStopsTimeForTheTutorial()
+    {
+        using var play = Play.FirstStart(() =>
+        {
+            PlayerPrefs.SetInt("IsMultiplayerUnlocked", 1);
+            PlayerPrefs.SetInt("MultiplayerConfigKey", 1);
+        }, tutorialSeen: false);
+        float step = Time.fixedDeltaTime;
+        Drive.Start(play);
+        WaitFor(play, () => Time.timeScale == 0f);
+        play.Do("press", "wait 0.1");
+        WaitFor(play, () => Time.timeScale == 0f);
+        Assert.Contains("releaseStep", play.Show());
+        play.Do("release", "wait 0.6");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(step, Time.fixedDeltaTime);
+    }
+
+    // A computer car holds round each turn until it reaches the turn's release guide.
+    [Fact]
+    public void ComputerCarsLetGoOnlyPastTheReleaseGuide()
+    {
+        using var play = Race();
+        var holding = Rivals().ToDictionary(c => c, c => false);
+        var seen = Rivals().ToDictionary(c => c, c => false);
+        int releases = 0;
+        for (float t = 0; t < 12; t += EngineLoop.FrameTime)
+        {
+            play.Do("wait 0.0167");
+            foreach (var car in holding.Keys.Where(c => !c.IsDeath).ToList())
+            {
+                bool hold = car.Driver.IsFlinging;
+                seen[car] |= hold && car.DetectAIReleaseGuide();
+                if (holding[car] && !hold)
+                {
+                    Assert.True(seen[car]);
+                    seen[car] = false;
+                    releases++;
+                }
+                holding[car] = hold;
+            }
+        }
+        Assert.True(releases > 10);
+    }
+
     // Sets a car down at a point of the road, standing, so its triggers there report to the standings.
     static void Put(Play play, Car car, Transform at)
     {
