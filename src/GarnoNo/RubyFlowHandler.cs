@@ -84,7 +84,7 @@ namespace GarnoNo
         {
             float delay = 0f;
             float totalTime = Time;
-            double pieceValue = totalValue / amount;
+            double pieceValue = Math.Floor(totalValue / amount);
             uint remain = (uint)(totalValue % amount);
             float delayIncrease = totalTime / amount;
 
@@ -159,7 +159,7 @@ namespace GarnoNo
 
             float delay = 0f;
             float totalTime = TwoStepTime;
-            double pieceValue = totalValue / amount;
+            double pieceValue = Math.Floor(totalValue / amount);
             double remain = totalValue % amount;
             float delayIncrease = totalTime / amount;
 

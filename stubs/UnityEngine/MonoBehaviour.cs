@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.MonoBehaviour: the base of game scripts, with coroutines and Invoke; the engine calls its messages.
 using System;
 using System.Collections;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -20,6 +21,9 @@ namespace UnityEngine
             }
             return Coroutines.Start(this, routine);
         }
+
+        public Coroutine StartCoroutine(string methodName) =>
+            StartCoroutine((IEnumerator)GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, null));
 
         public void StopCoroutine(string methodName) => Coroutines.Stop(this, c => Coroutines.IsMethod(c, methodName));
         public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, c => c.routine == routine);

@@ -24,12 +24,12 @@ namespace GarnoNo.Economy
             ulong value = 0;
             if (index == 0)
             {
-                value = FormulaHelper.CalculateValue(detail.EconomyValues.ElementAt(index), detail.FirstBaseValue,
+                value = (ulong) FormulaHelper.CalculateValue(detail.EconomyValues.ElementAt(index), detail.FirstBaseValue,
                     level);
             }
             else
             {
-                value = FormulaHelper.CalculateValue(detail.EconomyValues.ElementAt(index), detail.BaseValue,
+                value = (ulong) FormulaHelper.CalculateValue(detail.EconomyValues.ElementAt(index), detail.BaseValue,
                     level);
             }
 

@@ -43,6 +43,7 @@ namespace GarnoNo.Economy
             private set
             {
                 currentLevel = value;
+                isDirtyMaxPower = true;
                 isDirtyPower = true;
                 isDirtyPrice = true;
                 PlayerPrefs.SetInt(Setup.SaveKey, currentLevel);
@@ -119,8 +120,8 @@ namespace GarnoNo.Economy
                     multiplier = (int)Mathf.Pow(2, index);
                 }
 
-                // Uses the multiplier for the current level, not for MaxLevel, and is cached after
-                // the first call.
+                // Uses the multiplier for the current level, not for MaxLevel, and is cached until
+                // the level changes.
                 maxPower = Setup.PowerBaseValue + (Setup.PowerIncreaseValue * multiplier)
                                         * Mathf.Max(Setup.MaxLevel, 0);
                 isDirtyMaxPower = false;

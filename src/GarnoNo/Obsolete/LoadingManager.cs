@@ -1,8 +1,8 @@
 /*
  * Sets up the app at startup and switches content scenes additively: one scene stays loaded while
  * a single content scene, tracked by name in PreviousScene, is replaced on each LoadScene call.
- * Start runs Initialize, which loads the initial scene, and then loads the permanent scenes. The
- * class is marked obsolete.
+ * Start runs Initialize, which loads the initial scene, and then, when WillLoadPermanentScenes is
+ * set, loads the permanent scenes. The class is marked obsolete.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -36,7 +36,8 @@ namespace GarnoNo.Obsolete
     {
       Initialize();
 
-      LoadPermanentScenes();
+      if (WillLoadPermanentScenes)
+        LoadPermanentScenes();
     }
 
     protected virtual void Initialize()

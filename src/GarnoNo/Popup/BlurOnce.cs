@@ -14,11 +14,12 @@ namespace GarnoNo.Popup
 
         private WaitForSeconds waitTime = new WaitForSeconds(0.3f);
         private WaitForEndOfFrame frameEnd = new WaitForEndOfFrame();
+        private Texture2D screenshot;
 
         public void OnEnable()
         {
             image.enabled = false;
-            StartCoroutine(TakeScreenShot());
+            StartCoroutine(nameof(TakeScreenShot));
         }
 
         protected IEnumerator TakeScreenShot()
@@ -43,7 +44,8 @@ namespace GarnoNo.Popup
             Graphics.Blit(null, target, material);
 
             // Create a persistent texture and store it in the image
-            Texture2D screenshot = new Texture2D(screenWidth, screenHeight, TextureFormat.RGB24, false);
+            Destroy(screenshot);
+            screenshot = new Texture2D(screenWidth, screenHeight, TextureFormat.RGB24, false);
             screenshot.ReadPixels(new Rect(0, 0, screenWidth, screenHeight), 0, 0);
             screenshot.Apply();
             image.texture = screenshot;

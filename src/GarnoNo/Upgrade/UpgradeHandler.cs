@@ -114,6 +114,7 @@ namespace GarnoNo.Upgrade
 
         public void ChangeTabManually(int index)
         {
+            lastSelectedIndex = index;
             foreach (TabItem tabItem in tabList)
             {
                 // false snaps the heights without a tween.
