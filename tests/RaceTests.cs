@@ -16,14 +16,14 @@ public class RaceTests
     static readonly string[] Ordinals = { "1st", "2nd", "3rd", "4th", "5th", "6th" };
 
     // A player who has unlocked race mode and kept it on starts the app and answers the consent.
-    static Play RaceMenu(Action keep = null)
+    static Play RaceMenu(Action keep = null, bool tutorialSeen = true)
     {
         return Play.FirstStart(() =>
         {
             PlayerPrefs.SetInt("IsMultiplayerUnlocked", 1);
             PlayerPrefs.SetInt("MultiplayerConfigKey", 1);
             keep?.Invoke();
-        });
+        }, tutorialSeen);
     }
 
     // The same, tapped into the race.
@@ -174,11 +174,7 @@ public class RaceTests
     [Fact]
     public void OnlyThePlayersCarStopsTimeForTheTutorial()
     {
-        using var play = Play.FirstStart(() =>
-        {
-            PlayerPrefs.SetInt("IsMultiplayerUnlocked", 1);
-            PlayerPrefs.SetInt("MultiplayerConfigKey", 1);
-        }, tutorialSeen: false);
+        using var play = RaceMenu(tutorialSeen: false);
         float step = Time.fixedDeltaTime;
         Drive.Start(play);
         WaitFor(play, () => Time.timeScale == 0f);
@@ -195,8 +191,9 @@ public class RaceTests
     public void ComputerCarsLetGoOnlyPastTheReleaseGuide()
     {
         using var play = Race();
-        var holding = Rivals().ToDictionary(c => c, c => false);
-        var seen = Rivals().ToDictionary(c => c, c => false);
+        var rivals = Rivals();
+        var holding = rivals.ToDictionary(c => c, c => false);
+        var seen = rivals.ToDictionary(c => c, c => false);
         int releases = 0;
         for (float t = 0; t < 12; t += EngineLoop.FrameTime)
         {
