@@ -188,10 +188,10 @@ public class AdsManager : MonoSingleton<AdsManager>
 
         // The dialog appears only when no game is running or finished, and Tenjin stays opted out
         // until the player answers.
-        if (MoPubAndroid.ShouldShowConsentDialog && !MonoSingleton<GameManager>.Instance.IsStarted && !MonoSingleton<GameManager>.Instance.IsFinished)
+        if (MoPubAndroid.ShouldShowConsentDialog && !GameManager.Instance.IsStarted && !GameManager.Instance.IsFinished)
         {
-            MonoSingleton<CustomConsentDialogManager>.Instance.ShowConsentDialog(true);
-            MonoSingleton<TenjinSDKManager>.Instance.BaseTenjin.OptOut();
+            CustomConsentDialogManager.Instance.ShowConsentDialog(true);
+            TenjinSDKManager.Instance.BaseTenjin.OptOut();
         } else
         {
             OnConsentChange();
@@ -203,8 +203,8 @@ public class AdsManager : MonoSingleton<AdsManager>
 
     public void OnConsentChange()
     {
-        AdsConsent(MonoSingleton<CustomConsentDialogManager>.Instance.AdsConsent);
-        AnalyticsConsent(MonoSingleton<CustomConsentDialogManager>.Instance.AnalyticsConsent);
+        AdsConsent(CustomConsentDialogManager.Instance.AdsConsent);
+        AnalyticsConsent(CustomConsentDialogManager.Instance.AnalyticsConsent);
     }
 
     public void AnalyticsConsent(bool granted)
@@ -222,13 +222,13 @@ public class AdsManager : MonoSingleton<AdsManager>
                     GameAnalytics.Initialize();
                     // Unity's bool conversion makes this false when the FirebaseManager instance
                     // is null or destroyed.
-                    if (MonoSingleton<FirebaseManager>.Instance)
+                    if (FirebaseManager.Instance)
                     {
-                        MonoSingleton<FirebaseManager>.Instance.StartFirebase();
+                        FirebaseManager.Instance.StartFirebase();
                     }
                 }
 
-                MonoSingleton<TenjinSDKManager>.Instance.BaseTenjin.OptIn();
+                TenjinSDKManager.Instance.BaseTenjin.OptIn();
                 analyticsConsentStatus = 1;
             }
         }
@@ -236,7 +236,7 @@ public class AdsManager : MonoSingleton<AdsManager>
         {
             if (analyticsConsentStatus != -1)
             {
-                MonoSingleton<TenjinSDKManager>.Instance.BaseTenjin.OptOut();
+                TenjinSDKManager.Instance.BaseTenjin.OptOut();
                 analyticsConsentStatus = -1;
             }
         }
@@ -349,7 +349,7 @@ public class AdsManager : MonoSingleton<AdsManager>
             // compared in milliseconds, so 30 needs 30000 ms of gameplay.
             var minInterstitialInterval = 25f;
             try { 
-            minInterstitialInterval = MonoSingleton<FirebaseManager>.Instance.GetAdsInterval(); } catch { }
+            minInterstitialInterval = FirebaseManager.Instance.GetAdsInterval(); } catch { }
             if (totalDiffFromLastShow >= minInterstitialInterval * 1000)
             {
                 return true;

@@ -994,7 +994,7 @@ public class Car : PoolableObject
         {
             timer += TimeManager.DeltaTime;
 
-            rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, Vector3.zero, TimeManager.DeltaTime * 1f);
+            rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, Vector3.zero, TimeManager.DeltaTime);
             rigidbody2d.angularVelocity = Mathf.Lerp(rigidbody2d.angularVelocity, 180 * angleMultiplier, TimeManager.DeltaTime * 100f);
 
             yield return null;

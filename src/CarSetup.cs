@@ -32,7 +32,7 @@ public class CarSetup : ScriptableObject
             // The checks run in order. A daily-reward car unlocks once ClaimedCars reaches
             // ValueToUnlock, so 4 claimed against 5 stays locked and 5 unlocks.
             if (UnlockType == CarUnlockType.Default) return true;
-            else if (UnlockType == CarUnlockType.DailyReward) return GarnoNo.MonoSingleton<DailyRewardsManager>.Instance.ClaimedCars >= ValueToUnlock;
+            else if (UnlockType == CarUnlockType.DailyReward) return DailyRewardsManager.Instance.ClaimedCars >= ValueToUnlock;
             else if (UnlockType == CarUnlockType.VIP)
             {
                 // These type checks come before the general subscription test, so these two cars

@@ -197,7 +197,7 @@ public class ContinuePanel : RGMonoBehaviour
     
     public void ContinueButtonPressed()
     {
-        if (MonoSingleton<AdsManager>.Instance.CanShowRewarded())
+        if (AdsManager.Instance.CanShowRewarded())
         {
             isAdInProgress = true;
             AdsManager.Instance.ShowRewarded();   

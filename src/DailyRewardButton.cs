@@ -45,28 +45,28 @@ public class DailyRewardButton : RGMonoBehaviour
                 case 0:
                     amountGroup.SetActive(false);
                     carGroup.SetActive(true);
-                    Sprite sp = MonoSingleton<DailyRewardsManager>.Instance.DailyCarImages[0];
+                    Sprite sp = DailyRewardsManager.Instance.DailyCarImages[0];
                     carShadow.sprite = sp;
                     carImage.sprite = sp;
                     break;
                 case 1:
                     amountGroup.SetActive(false);
                     carGroup.SetActive(true);
-                    Sprite sp1 = MonoSingleton<DailyRewardsManager>.Instance.DailyCarImages[1];
+                    Sprite sp1 = DailyRewardsManager.Instance.DailyCarImages[1];
                     carShadow.sprite = sp1;
                     carImage.sprite = sp1;
                     break;
                 case 2:
                     amountGroup.SetActive(false);
                     carGroup.SetActive(true);
-                    Sprite sp2 = MonoSingleton<DailyRewardsManager>.Instance.DailyCarImages[2];
+                    Sprite sp2 = DailyRewardsManager.Instance.DailyCarImages[2];
                     carShadow.sprite = sp2;
                     carImage.sprite = sp2;
                     break;
                 case 3:
                     amountGroup.SetActive(false);
                     carGroup.SetActive(true);
-                    Sprite sp3 = MonoSingleton<DailyRewardsManager>.Instance.DailyCarImages[3];
+                    Sprite sp3 = DailyRewardsManager.Instance.DailyCarImages[3];
                     carShadow.sprite = sp3;
                     carImage.sprite = sp3;
                     break;

@@ -14,7 +14,7 @@ public class LevelChangerUIHandler : RGMonoBehaviour
     {
         get
         {
-            return MonoSingleton<GameManager>.Instance.GameSettings.RoadLevelColors;
+            return GameManager.Instance.GameSettings.RoadLevelColors;
         }
     }
 
@@ -49,12 +49,12 @@ public class LevelChangerUIHandler : RGMonoBehaviour
             { "onUpdate","OnCameraSizeUpdate"}
         });
 
-        if (MonoSingleton<ThrowCommentHandler>.Instance)
+        if (ThrowCommentHandler.Instance)
         {
-            MonoSingleton<ThrowCommentHandler>.Instance.CommentThrow(ThrowComment.Perfect, string.Empty);
+            ThrowCommentHandler.Instance.CommentThrow(ThrowComment.Perfect, string.Empty);
         }
 
-        MonoSingleton<RacingManager>.Instance.UpdateFeverValues();
+        RacingManager.Instance.UpdateFeverValues();
     }
 
     public void TransitionMid()

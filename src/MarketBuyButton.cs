@@ -35,7 +35,7 @@ public class MarketBuyButton : RGMonoBehaviour
 
     public void SetAffordState(bool canAfford)
     {
-        if (canAffordToBuy == canAfford && hasSetInitialState.Equals(true))
+        if (canAffordToBuy == canAfford && hasSetInitialState)
         {
             return;
         }

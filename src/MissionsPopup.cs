@@ -27,7 +27,7 @@ public class MissionsPopup : PopupBase
             BaseMission mission = missions[i];
             if (mission.CompletionCheck())
                 mission.CompleteMission();
-            MissionButton button = ObjectPooler.Instance.GetPooledObject<MissionButton>(string.Empty);
+            MissionButton button = ObjectPooler.Instance.GetPooledObject<MissionButton>();
             button.transform.SetParent(missionsList);
             button.transform.localScale = Vector3.one;
             button.MissionInfo = mission;

@@ -49,7 +49,7 @@ public class Pin : RGMonoBehaviour
         if (connectedPins.ContainsKey(carIndex))
             return;
 
-        PinJoint joint = MonoSingleton<ObjectPooler>.Instance.GetPooledObject<PinJoint>(string.Empty);
+        PinJoint joint = ObjectPooler.Instance.GetPooledObject<PinJoint>();
         joint.transform.SetParent(transform);
         joint.transform.localPosition = Vector3.zero;
         

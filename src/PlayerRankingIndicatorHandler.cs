@@ -18,7 +18,7 @@ public class PlayerRankingIndicatorHandler : RGMonoBehaviour
     {
         carIcon.sprite = carSprite;
         carShadow.sprite = carSprite;
-        rankingText.text = (rank+1).GetOrderText(); ;
+        rankingText.text = (rank+1).GetOrderText();
     }
 
     public void UpdateRanking(int rank)

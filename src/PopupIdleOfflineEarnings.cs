@@ -24,14 +24,14 @@ public class PopupIdleOfflineEarnings : PopupOfflineEarnings
         while (timer <= animTime)
         {
             var t = timer / animTime;
-            var result = GarnoNo.Helper.Lerp(startValue, endValue, t);
+            var result = Helper.Lerp(startValue, endValue, t);
             if (WillAbbrivate) {
                 amountText.text = result.AbbrivateNum();
             } else {
                 amountText.text = result.ToString();
             }
 
-            timer += GarnoNo.TimeManager.DeltaTime;
+            timer += TimeManager.DeltaTime;
             yield return null;
         }
 

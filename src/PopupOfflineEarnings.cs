@@ -46,7 +46,7 @@ public class PopupOfflineEarnings : PopupBase {
         var timer = 0.0f;
         while (timer <= animTime) {
             var t = timer / animTime;
-            var result = GarnoNo.Helper.Lerp(startValue, endValue, t);
+            var result = Helper.Lerp(startValue, endValue, t);
 
             if (WillAbbrivate) {
                 amountText.text = result.AbbrivateNum();
@@ -55,7 +55,7 @@ public class PopupOfflineEarnings : PopupBase {
                 amountText.text = result.ToString("0");
             }
 
-            timer += GarnoNo.TimeManager.DeltaTime;
+            timer += TimeManager.DeltaTime;
             yield return null;
         }
 
@@ -90,7 +90,7 @@ public class PopupOfflineEarnings : PopupBase {
     public void SpawnRubies() {
         var pieces = UnityEngine.Random.Range(40, 50);
         for (var i = 0; i < pieces; i++) {
-            var rubyPiece = GarnoNo.MonoSingleton<GarnoNo.ObjectPooler>.Instance.GetPooledObject<UIRubyPiece>(string.Empty);
+            var rubyPiece = ObjectPooler.Instance.GetPooledObject<UIRubyPiece>();
             rubyPiece.transform.SetParent(transform.parent);
             rubyPiece.StartAnimation();
         }

@@ -31,7 +31,7 @@ public class RankingIndicatorHandler : RGMonoBehaviour
 
         if (nameIndexes.Length > 6)
         {
-            name = $"{name.Substring(0, 5)}{"..."}";
+            name = $"{name.Substring(0, 5)}...";
         }
 
         return name;

@@ -94,17 +94,17 @@ public abstract class RoadObject : PoolableObject {
     }
 
     public float GetInnerPerfectRadius() {
-        var dist = GetBaseRadius() - MonoSingleton<GameManager>.Instance.GameSettings.PerfectDistanceThreshold;
+        var dist = GetBaseRadius() - GameManager.Instance.GameSettings.PerfectDistanceThreshold;
         return dist * transform.localScale.z;
     }
 
     public float GetOuterPerfectRadius() {
-        var dist = GetBaseRadius() + MonoSingleton<GameManager>.Instance.GameSettings.PerfectDistanceThreshold;
+        var dist = GetBaseRadius() + GameManager.Instance.GameSettings.PerfectDistanceThreshold;
         return dist * transform.localScale.z;
     }
 
     public float GetPerfectEndPointDistance() {
-        return MonoSingleton<GameManager>.Instance.GameSettings.PerfectEndPointDistance * transform.localScale.z;
+        return GameManager.Instance.GameSettings.PerfectEndPointDistance * transform.localScale.z;
     }
 
 
@@ -130,11 +130,11 @@ public abstract class RoadObject : PoolableObject {
 
     public virtual void HandlePerfectRoad() {
         foreach (var road in perfectRoads) {
-            road.color = road.color.ChangeAlpha(MonoSingleton<RacingManager>.Instance.FeverDial);
+            road.color = road.color.ChangeAlpha(RacingManager.Instance.FeverDial);
             road.enabled = road.color.a > 0.01f;
         }
         foreach (var road in normalRoads) {
-            road.color = road.color.ChangeAlpha(1 - MonoSingleton<RacingManager>.Instance.FeverDial);
+            road.color = road.color.ChangeAlpha(1 - RacingManager.Instance.FeverDial);
             road.enabled = road.color.a > 0.01f;
         }
     }
@@ -171,7 +171,7 @@ public abstract class RoadObject : PoolableObject {
     
 
     public RubyItem SpawnRuby(Vector3 position) {
-        var ruby = MonoSingleton<ObjectPooler>.Instance.GetPooledObject<RubyItem>(string.Empty);
+        var ruby = ObjectPooler.Instance.GetPooledObject<RubyItem>();
         ruby.transform.SetParent(transform);
         ruby.transform.localPosition = position;
         ruby.transform.rotation = Quaternion.identity;

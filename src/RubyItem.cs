@@ -23,18 +23,18 @@ public class RubyItem : PoolableObject {
     public void RubyCollected() {
         int value = 1;
 
-        value *= MonoSingleton<RacingManager>.Instance.IsFeverMode ? 2 : 1;
+        value *= RacingManager.Instance.IsFeverMode ? 2 : 1;
         
         value *= MonoSingleton<PurchaseManager>.Instance.IsSubActive ? 2 : 1;
         
         collectedAmount.text = $"+{value}";
         animator.SetTrigger("Collect");
 
-        MonoSingleton<MissionsManager>.Instance.EventReport(MissionsType.RubiesCollected, value);
+        MissionsManager.Instance.EventReport(MissionsType.RubiesCollected, value);
         
         SoundManager.PlaySound(AudioTypes.RubyCollect);
         
-        MonoSingleton<GameManager>.Instance.IncreaseCurrency(value);
+        GameManager.Instance.IncreaseCurrency(value);
     }
 
 

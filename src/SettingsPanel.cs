@@ -23,8 +23,8 @@ public class SettingsPanel : RGMonoBehaviour
     void Start()
     {
         isOpen = false;
-        MonoSingleton<CustomConsentDialogManager>.Instance.ConsentCheckListener += UpdateConsentButton;
-        MonoSingleton<CustomConsentDialogManager>.Instance.ConsentCheckListener += HandleConsentButtonInteractivity;
+        CustomConsentDialogManager.Instance.ConsentCheckListener += UpdateConsentButton;
+        CustomConsentDialogManager.Instance.ConsentCheckListener += HandleConsentButtonInteractivity;
         HandleConsentButtonInteractivity();
         restoreButton.gameObject.GetComponent<Button>().interactable = false;
     }
@@ -222,16 +222,16 @@ public class SettingsPanel : RGMonoBehaviour
 
     public void OnConsentButtonTap()
     {
-        MonoSingleton<CustomConsentDialogManager>.Instance.ShowConsentDialog(isInitialShow: false);
+        CustomConsentDialogManager.Instance.ShowConsentDialog(isInitialShow: false);
     }
 
     public void UpdateConsentButton()
     {
-        consentButton.GetComponent<Animator>().SetBool("IsActive", MonoSingleton<CustomConsentDialogManager>.Instance.FullConsent);
+        consentButton.GetComponent<Animator>().SetBool("IsActive", CustomConsentDialogManager.Instance.FullConsent);
     }
 
     public void OnLeaderboardButtonTap()
     {
-        MonoSingleton<GameCenterManager>.Instance.ShowLeaderboard();
+        GameCenterManager.Instance.ShowLeaderboard();
     }
 }

@@ -16,7 +16,7 @@ public class StartMenu : RGMonoBehaviour
     public void Hide(){
         if (isAnimating) return;
 
-        MonoSingleton<GameManager>.Instance.IsStartAnimationPlaying = true;
+        GameManager.Instance.IsStartAnimationPlaying = true;
 
         isAnimating = true;
         menuButton.Close();
@@ -38,6 +38,6 @@ public class StartMenu : RGMonoBehaviour
     void OnCloseCompleted()
     {
         gameObject.SetActive(false);
-        MonoSingleton<GameManager>.Instance.StartGame();
+        GameManager.Instance.StartGame();
     }
 }

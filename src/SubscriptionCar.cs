@@ -18,13 +18,13 @@ public class SubscriptionCar : MonoBehaviour
     {
         phasing = Mathf.Repeat(phasing, 1);
 
-        var animationTime = MonoSingleton<GameManager>.Instance.GameSettings.CarMarketAnimationTime;
+        var animationTime = GameManager.Instance.GameSettings.CarMarketAnimationTime;
         var timer = Mathf.Lerp(0, animationTime, phasing);
-        var curve = MonoSingleton<GameManager>.Instance.GameSettings.CarMarketAnimation;
+        var curve = GameManager.Instance.GameSettings.CarMarketAnimation;
 
         var rt = carImage.GetComponent<RectTransform>();
         
-        var maxAnimPos = rt.anchoredPosition + Vector2.up * MonoSingleton<GameManager>.Instance.GameSettings.MaxCarAnimationHeight;
+        var maxAnimPos = rt.anchoredPosition + Vector2.up * GameManager.Instance.GameSettings.MaxCarAnimationHeight;
         var minAnimPos = rt.anchoredPosition;
 
         while (true)

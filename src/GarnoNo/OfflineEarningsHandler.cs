@@ -76,23 +76,23 @@ namespace GarnoNo {
         private CanvasGroup cg => _cg ?? (_cg = GetComponent<CanvasGroup>());
         
         public OfflineEarningsHandler AddOnCollectButtonPress(UnityAction<double> callback) {
-            OnCollectButtonPress = (UnityAction<double>) Delegate.Combine(OnCollectButtonPress, callback);
+            OnCollectButtonPress += callback;
             return this;
         }
         
         public OfflineEarningsHandler AddOnCollectDoubleButtonPress(UnityAction<PopupBase> callback) {
-            OnCollectDoubleButtonPress = (UnityAction<PopupBase>) Delegate.Combine(OnCollectDoubleButtonPress, callback);
+            OnCollectDoubleButtonPress += callback;
             return this;
         }
 
         public OfflineEarningsHandler AddOnShortTermEarnings(UnityAction<double> callback)
         {
-            OnShortTermEarnings = (UnityAction<double>) Delegate.Combine(OnShortTermEarnings, callback);
+            OnShortTermEarnings += callback;
             return this;
         }
 
         public OfflineEarningsHandler AddOnCalculationFinish(UnityAction<double> callback) {
-            OnCalculationFinish = (UnityAction<double>) Delegate.Combine(OnCalculationFinish, callback);
+            OnCalculationFinish += callback;
             return this;
         }
 

@@ -90,7 +90,7 @@ namespace GarnoNo
 
             for (int i = 0; i < amount; i++)
             {
-                Ruby ruby = ObjectPooler.Instance.GetPooledObject<Ruby>(string.Empty);
+                Ruby ruby = ObjectPooler.Instance.GetPooledObject<Ruby>();
 
                 if (ruby != null)
                 {
@@ -165,7 +165,7 @@ namespace GarnoNo
 
             for (int i = 0; i < amount; i++)
             {
-                Ruby ruby = ObjectPooler.Instance.GetPooledObject<Ruby>(string.Empty);
+                Ruby ruby = ObjectPooler.Instance.GetPooledObject<Ruby>();
 
                 if (ruby != null)
                 {

@@ -60,7 +60,7 @@ namespace GarnoNo.Upgrade
             tabList = new List<TabItem>();
 
             // Each upgrade is initialized before its tab is built from its Setup.
-            foreach (UpgradeUserDetail upgradeDetail in MonoSingleton<UpgradeManager>.Instance.UpgradeInfo)
+            foreach (UpgradeUserDetail upgradeDetail in UpgradeManager.Instance.UpgradeInfo)
             {
                 upgradeDetail.Init();
                 
@@ -94,7 +94,7 @@ namespace GarnoNo.Upgrade
             var index = 0;
             foreach (TabItem tabItem in tabList)
             {
-                var upgradeDetails = MonoSingleton<UpgradeManager>.Instance.UpgradeInfo[index];
+                var upgradeDetails = UpgradeManager.Instance.UpgradeInfo[index];
                 // A tab pulses when its price is at most the owned amount and the upgrade is not
                 // completed; a price of 100 with 100 owned pulses.
                 tabItem.UpdateHighlight(upgradeDetails.GetCurrentPrice() <= OwnedAmount && !upgradeDetails.IsCompleted());
@@ -131,7 +131,7 @@ namespace GarnoNo.Upgrade
             foreach (TabItem tabItem in tabList)
             {
                 tabItem.TabChanged(itemSelected.Index);
-                var upgradeDetails = MonoSingleton<UpgradeManager>.Instance.UpgradeInfo[index];
+                var upgradeDetails = UpgradeManager.Instance.UpgradeInfo[index];
                 tabItem.UpdateHighlight(upgradeDetails.GetCurrentPrice() <= OwnedAmount && !upgradeDetails.IsCompleted());
                 index++;
             }
@@ -140,10 +140,10 @@ namespace GarnoNo.Upgrade
             // tab clears ad mode.
             if (itemSelected.Index == tabIndexWithFreeUpgradeBtn)
             {
-                tabDetail.ChangeUpgradeButton(true, ownedAmount, MonoSingleton<UpgradeManager>.Instance.UpgradeInfo[lastSelectedIndex]);
+                tabDetail.ChangeUpgradeButton(true, ownedAmount, UpgradeManager.Instance.UpgradeInfo[lastSelectedIndex]);
             } else
             {
-                tabDetail.ChangeUpgradeButton(false, ownedAmount, MonoSingleton<UpgradeManager>.Instance.UpgradeInfo[lastSelectedIndex]);
+                tabDetail.ChangeUpgradeButton(false, ownedAmount, UpgradeManager.Instance.UpgradeInfo[lastSelectedIndex]);
             }
             // Redraws the panel, which re-applies the WatchAd state just set.
             UpdateTabDetailPanel();
@@ -160,13 +160,13 @@ namespace GarnoNo.Upgrade
             if (OnUpgrade != null)
             {
                 // Reports the upgrade's Setup.Id rather than the tab index.
-                OnUpgrade(MonoSingleton<UpgradeManager>.Instance.UpgradeInfo.List.ElementAt(lastSelectedIndex).Setup.Id, isFree);
+                OnUpgrade(UpgradeManager.Instance.UpgradeInfo.List.ElementAt(lastSelectedIndex).Setup.Id, isFree);
             }
         }
 
         public void UpdateTabDetailPanel()
         {
-            tabDetail.UpdateUI(OwnedAmount, MonoSingleton<UpgradeManager>.Instance.UpgradeInfo[lastSelectedIndex]);
+            tabDetail.UpdateUI(OwnedAmount, UpgradeManager.Instance.UpgradeInfo[lastSelectedIndex]);
         }
 
         /// <summary>
@@ -203,10 +203,10 @@ namespace GarnoNo.Upgrade
             tabIndexWithFreeUpgradeBtn = tabIndex;
             if (watchAd && lastSelectedIndex == tabIndex)
             {
-                tabDetail.ChangeUpgradeButton(true, ownedAmount, MonoSingleton<UpgradeManager>.Instance.UpgradeInfo[lastSelectedIndex]);
+                tabDetail.ChangeUpgradeButton(true, ownedAmount, UpgradeManager.Instance.UpgradeInfo[lastSelectedIndex]);
             } else
             {
-                tabDetail.ChangeUpgradeButton(false, ownedAmount, MonoSingleton<UpgradeManager>.Instance.UpgradeInfo[lastSelectedIndex]);
+                tabDetail.ChangeUpgradeButton(false, ownedAmount, UpgradeManager.Instance.UpgradeInfo[lastSelectedIndex]);
             }
             UpdateTabDetailPanel();
         }
