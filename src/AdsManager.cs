@@ -73,10 +73,10 @@ public class AdsManager : MonoSingleton<AdsManager>
             // elapsed time starts at 0; it is stored as a file-time string.
             if (!isOffGameTimestampLoaded)
             {
-                string s = PlayerPrefs.GetString(TimestampKey, DateTime.UtcNow.ToFileTimeUtc().ToString());
-                long temp = Convert.ToInt64(s);
+                string storedDate = PlayerPrefs.GetString(TimestampKey, DateTime.UtcNow.ToFileTimeUtc().ToString());
+                long fileTime = Convert.ToInt64(storedDate);
                 isOffGameTimestampLoaded = true;
-                _offGameTimestamp = DateTime.FromFileTimeUtc(temp);
+                _offGameTimestamp = DateTime.FromFileTimeUtc(fileTime);
             }
             return _offGameTimestamp;
         }

@@ -134,10 +134,10 @@ public class Car : PoolableObject
         {
             if (currentRoad)
             {
-                Vector3 a = transform.position.NearestPointOnLine(transitionDirection) - transform.position;
+                Vector3 toTransitionLine = transform.position.NearestPointOnLine(transitionDirection) - transform.position;
 
                 rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, transform.up * defaultVelocity * additionalVelocity, Time.fixedDeltaTime * turnValue * additionalTurn);
-                rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, rigidbody2d.velocity + a.xy(), TimeManager.DeltaTime * GameManager.Instance.GameSettings.LevelUpTransitionCorrectionSpeed);
+                rigidbody2d.velocity = Vector2.Lerp(rigidbody2d.velocity, rigidbody2d.velocity + toTransitionLine.xy(), TimeManager.DeltaTime * GameManager.Instance.GameSettings.LevelUpTransitionCorrectionSpeed);
             }
         }
         else
@@ -162,8 +162,8 @@ public class Car : PoolableObject
 
         if (isTutorialInProgress)
         {
-            float d = (transform.position - currentRoad.GetEndPoint().position).xy().magnitude;
-            if (d < GameManager.Instance.GameSettings.PerfectEndPointDistance)
+            float distanceToEnd = (transform.position - currentRoad.GetEndPoint().position).xy().magnitude;
+            if (distanceToEnd < GameManager.Instance.GameSettings.PerfectEndPointDistance)
             {
                 isTutorialReleaseTime = true;
             }
@@ -693,10 +693,8 @@ public class Car : PoolableObject
         }
     }
 
-    public void ReviveCar(RoadObject roadToGenerate)
+    public void ReviveCar(RoadObject road)
     {
-        RoadObject road = roadToGenerate;
-
         gameObject.layer = LayerMask.NameToLayer("Car");
         transform.position = road.transform.position;
         transform.rotation = road.transform.rotation;

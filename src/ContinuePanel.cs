@@ -211,7 +211,7 @@ public class ContinuePanel : RGMonoBehaviour
         }
     }
 
-    private void OnRewardedLoaded(string obj)
+    private void OnRewardedLoaded(string adUnitId)
     {
         isAdInProgress = true;
         AdsManager.Instance.ShowRewarded();

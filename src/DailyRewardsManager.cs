@@ -25,10 +25,10 @@ public class DailyRewardsManager : MonoSingleton<DailyRewardsManager>
             if (!isTimestampLoaded)
             {
                 string storedDate = PlayerPrefs.GetString(TimestampKey, DateTime.UtcNow.ToFileTimeUtc().ToString());
-                long temp = Convert.ToInt64(storedDate);
+                long fileTime = Convert.ToInt64(storedDate);
                 
                 isTimestampLoaded = true;
-                timestamp = DateTime.FromFileTimeUtc(temp);
+                timestamp = DateTime.FromFileTimeUtc(fileTime);
             }
 
             return timestamp;
@@ -168,11 +168,11 @@ public class DailyRewardsManager : MonoSingleton<DailyRewardsManager>
 
     public void ShowDailyRewards()
     {
-        DailyRewardsPopup drp = Instantiate(popupTemplate);
-        PopupManager.Instance.Show(drp, 0f, false);
+        DailyRewardsPopup popup = Instantiate(popupTemplate);
+        PopupManager.Instance.Show(popup, 0f, false);
 
-        drp.Initialize(ClaimedDay);
-        buttons = drp.GetButtons();
+        popup.Initialize(ClaimedDay);
+        buttons = popup.GetButtons();
 
         HandleButtons();
     }
@@ -208,9 +208,8 @@ public class DailyRewardsManager : MonoSingleton<DailyRewardsManager>
             DateTime start = Timestamp;
             DateTime end = DateTime.UtcNow;
             TimeSpan span = end.Subtract(start);
-            double temp = span.TotalSeconds;
-            ulong value = temp > 0 ? (ulong)temp : 0;
-            return value;
+            double totalSeconds = span.TotalSeconds;
+            return totalSeconds > 0 ? (ulong)totalSeconds : 0;
         }
     }
 

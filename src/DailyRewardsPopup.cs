@@ -29,8 +29,8 @@ public class DailyRewardsPopup : PopupBase
     {
         SoundManager.PlaySound(AudioTypes.Popup);
 
-        float popDelay = .1f;
-        float popAnimTime = .5f;
+        float popInDelayStep = .1f;
+        float popInDelay = .5f;
 
         claimButton.transform.localScale = Vector3.zero;
         claimButton.interactable = true;
@@ -41,13 +41,13 @@ public class DailyRewardsPopup : PopupBase
 
             btn.transform.localScale = Vector3.zero;
 
-            iTween.ScaleTo(btn.gameObject, iTween.Hash("scale", Vector3.one, "time", 0.25f, "delay", popAnimTime, "easetype", iTween.EaseType.easeOutBack));
-            popAnimTime += popDelay;
+            iTween.ScaleTo(btn.gameObject, iTween.Hash("scale", Vector3.one, "time", 0.25f, "delay", popInDelay, "easetype", iTween.EaseType.easeOutBack));
+            popInDelay += popInDelayStep;
         }
 
-        popAnimTime += popDelay * 2f;
+        popInDelay += popInDelayStep * 2f;
 
-        iTween.ScaleTo(claimButton.gameObject, iTween.Hash("scale", Vector3.one, "time", .25f, "delay", popAnimTime, "easetype", iTween.EaseType.easeOutBack));
+        iTween.ScaleTo(claimButton.gameObject, iTween.Hash("scale", Vector3.one, "time", .25f, "delay", popInDelay, "easetype", iTween.EaseType.easeOutBack));
 
         this.claimedDay = claimedDay;
     }

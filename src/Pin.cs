@@ -20,10 +20,10 @@ public class Pin : RGMonoBehaviour
 
     public void Disable()
     {
-        ColorHSV actHSV = new ColorHSV(spriteRenderer.color);
-        actHSV.v = .5f;
-        actHSV.s = .2f;
-        ChangeColor(actHSV, iTween.EaseType.easeOutSine);
+        ColorHSV disabledColor = new ColorHSV(spriteRenderer.color);
+        disabledColor.v = .5f;
+        disabledColor.s = .2f;
+        ChangeColor(disabledColor, iTween.EaseType.easeOutSine);
     }
 
     void ChangeColor(Color color, iTween.EaseType easeType = iTween.EaseType.easeInSine)

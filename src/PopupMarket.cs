@@ -30,9 +30,9 @@ public class PopupMarket : PopupBase
         get {
             if (!isTimestampLoaded) {
                 string data = PlayerPrefs.GetString(TimestampKey, DateTime.UtcNow.ToFileTimeUtc().ToString());
-                long l = Convert.ToInt64(data);
+                long fileTime = Convert.ToInt64(data);
                 isTimestampLoaded = true;
-                _timestamp = DateTime.FromFileTimeUtc(l);
+                _timestamp = DateTime.FromFileTimeUtc(fileTime);
             }
             return _timestamp;
         }
@@ -93,8 +93,8 @@ public class PopupMarket : PopupBase
         // The value holds whole elapsed seconds and is compared with a reset length in seconds.
         // For example, with a reset of 3600, a window started 3601 seconds ago clears the count
         // and restarts the clock.
-        long totalMinutesPassed = (long)DateTime.UtcNow.Subtract(timestamp).TotalSeconds;
-        if (totalMinutesPassed >= GameManager.Instance.GameSettings.MarketRewardButtonResetSeconds) {
+        long secondsPassed = (long)DateTime.UtcNow.Subtract(timestamp).TotalSeconds;
+        if (secondsPassed >= GameManager.Instance.GameSettings.MarketRewardButtonResetSeconds) {
             timestamp = DateTime.UtcNow;
             timesAwarded = 0;
         }

@@ -30,11 +30,11 @@ public class RacingPanelHandler : GarnoNo.RGMonoBehaviour {
         Car player = orderedCars.FirstOrDefault((o) => o.IsPlayer);
         // Assumes at least three cars, because ElementAt throws on a shorter sequence.
         for (int i = 0; i < 3; i++) {
-            RankingIndicatorHandler rank = top3Indicators[i];
+            RankingIndicatorHandler indicator = top3Indicators[i];
             Car car = top3.ElementAt(i);
             // The player's own entry gets the player colours and sprite, and "me" in place of a
             // driver name.
-            rank.UpdateRanking(car.IsPlayer ? playertextColor : rivalTextColor, car.IsPlayer ? playerBGSprite : rivalBGSprite, car.CarSprite, car.IsPlayer ? "me" : car.DriverName, car.IsPlayer);
+            indicator.UpdateRanking(car.IsPlayer ? playertextColor : rivalTextColor, car.IsPlayer ? playerBGSprite : rivalBGSprite, car.CarSprite, car.IsPlayer ? "me" : car.DriverName, car.IsPlayer);
         }
         // The index is zero-based, so the leader passes 0. With no player car, IndexOf(null) gives
         // -1.

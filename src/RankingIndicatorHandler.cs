@@ -27,9 +27,9 @@ public class RankingIndicatorHandler : RGMonoBehaviour
 
     private string ShortenName(string name)
     {
-        char[] nameIndexes = name.ToCharArray();
+        char[] nameChars = name.ToCharArray();
 
-        if (nameIndexes.Length > 6)
+        if (nameChars.Length > 6)
         {
             name = $"{name.Substring(0, 5)}...";
         }

@@ -37,14 +37,14 @@ public class RoadTurn : RoadObject {
 
     public override void ShowRubies(int count)
     {
-        float xPos = 10.0f;
+        float angleDifference = 10.0f;
         var radius = 4.575f;
-        var startAngle = Mathf.Max(UnityEngine.Random.Range((count - 1) * xPos, 80), 5);
+        var startAngle = Mathf.Max(UnityEngine.Random.Range((count - 1) * angleDifference, 80), 5);
         for (int i = 0; i < count; i++) {
             var posX = radius - radius * Mathf.Sin(Mathf.Deg2Rad * startAngle);
             var posY = radius * Mathf.Cos(Mathf.Deg2Rad * startAngle);
             SpawnRuby(new Vector3(posX, posY, 0));
-            startAngle += -xPos;
+            startAngle += -angleDifference;
         }
     }
 

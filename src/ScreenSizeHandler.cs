@@ -8,11 +8,11 @@ public class ScreenSizeHandler : RGMonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        Vector2 point = mainCanvas.rect.size;
+        Vector2 canvasSize = mainCanvas.rect.size;
 
-        Debug.Log("Size Delta " + point);
-        if (point.y > 1024) {
-            var realCanvasSizeDeltaY = point.y - 1024;
+        Debug.Log("Size Delta " + canvasSize);
+        if (canvasSize.y > 1024) {
+            var realCanvasSizeDeltaY = canvasSize.y - 1024;
 
             rectTransform.offsetMax = new Vector2(0, -(realCanvasSizeDeltaY/2));
             rectTransform.offsetMin = new Vector2(0, realCanvasSizeDeltaY/2);

@@ -279,7 +279,7 @@ namespace GarnoNo
         /// The suffix for magnitude m is the character at m - 1, so thousands get 'k' and millions
         /// get 'm'; the 15 entries cover magnitudes 1 to 15.
         /// </summary>
-        private const string lvl_cic_characters = "kmbtqQZMARTWPYX";
+        private const string magnitudeSuffixes = "kmbtqQZMARTWPYX";
 
         public static string GetOrderText(this int index)
         {
@@ -337,7 +337,7 @@ namespace GarnoNo
                 return string.Empty + num;
 
             int magnitude = (int)(Mathf.Log(num) / Mathf.Log(1000));
-            return string.Format("{0:0.00}{1}", num / Mathf.Pow(1000, magnitude), lvl_cic_characters.ElementAt(magnitude - 1));
+            return string.Format("{0:0.00}{1}", num / Mathf.Pow(1000, magnitude), magnitudeSuffixes.ElementAt(magnitude - 1));
         }
 
         /// <summary>
@@ -355,7 +355,7 @@ namespace GarnoNo
             string resultNum = string.Format("{0:0.00}", num / Math.Pow(1000, magnitude));
             resultNum = resultNum.Substring(0, 4).Trim('.');
 
-            return string.Format("{0}{1}", resultNum, lvl_cic_characters.ElementAt(magnitude - 1));
+            return string.Format("{0}{1}", resultNum, magnitudeSuffixes.ElementAt(magnitude - 1));
         }
 
         /// <summary>
@@ -372,7 +372,7 @@ namespace GarnoNo
             string resultNum = string.Format("{0:0.00}", num / Math.Pow(1000, magnitude));
             resultNum = resultNum.Substring(0, 4).Trim('.');
 
-            return string.Format("{0}{1}", resultNum, lvl_cic_characters.ElementAt(magnitude - 1));
+            return string.Format("{0}{1}", resultNum, magnitudeSuffixes.ElementAt(magnitude - 1));
         }
 
         #endregion
@@ -703,9 +703,9 @@ namespace GarnoNo
             col.pathCount = sprite.GetPhysicsShapeCount();
             for (int i = 0; i < col.pathCount; i++)
             {
-                List<Vector2> links = new List<Vector2>();
-                sprite.GetPhysicsShape(i, links);
-                col.SetPath(i, links.ToArray());
+                List<Vector2> physicsShape = new List<Vector2>();
+                sprite.GetPhysicsShape(i, physicsShape);
+                col.SetPath(i, physicsShape.ToArray());
             }
         }
         #endregion

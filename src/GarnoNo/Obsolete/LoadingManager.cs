@@ -103,9 +103,9 @@ namespace GarnoNo.Obsolete
     {
       // PermanentScenes must not be null here. Each scene is loaded additively after the initial
       // scene.
-      foreach(var I in PermanentScenes)
+      foreach(var sceneName in PermanentScenes)
       {
-        SceneManager.LoadScene(I, LoadSceneMode.Additive);
+        SceneManager.LoadScene(sceneName, LoadSceneMode.Additive);
       }
     }
   }

@@ -152,7 +152,7 @@ namespace GarnoNo.RubyFlow
 
         public void OnSpreadComplete()
         {
-            var tst = TwoStepMovementSettings;
+            var st = TwoStepMovementSettings;
 
             var ht = iTween.Hash
             (
@@ -160,8 +160,8 @@ namespace GarnoNo.RubyFlow
                 "x", MoveTarget.x,
                 "y", MoveTarget.y,
                 "islocal", true,
-                "time", tst.MoveTime,
-                "easetype", tst.MoveEaseType,
+                "time", st.MoveTime,
+                "easetype", st.MoveEaseType,
                 "oncomplete", "OnMoveComplete"
             );
 

@@ -26,9 +26,9 @@ namespace GarnoNo.Upgrade
         /// </summary>
         public UpgradeUserDetail GetUpgradeWithId(int id)
         {
-            foreach (UpgradeUserDetail upgradeInfo in UpgradeInfo.List)
+            foreach (UpgradeUserDetail upgradeDetail in UpgradeInfo.List)
             {
-                if (upgradeInfo.Setup.Id == id) return upgradeInfo;
+                if (upgradeDetail.Setup.Id == id) return upgradeDetail;
             }
 
             return null;
