@@ -36,7 +36,7 @@ public class BackgroundHandler : RGMonoBehaviour {
 		// Darkens the colour toward 0.3 brightness by the fever dial: for example, brightness 0.9
 		// with FeverDial 0.5 becomes 0.6, and a dial of 0 leaves it unchanged.
 		backgroundColorHSV.v = Mathf.Lerp(backgroundColorHSV.v, 0.3f, RacingManager.Instance.FeverDial);
-		Camera.main.backgroundColor = (Color)backgroundColorHSV;
+		Camera.main.backgroundColor = backgroundColorHSV;
 	}
 	
 	void OnColorComplete(Color color)

@@ -26,8 +26,7 @@ public class EndGameScript : RGMonoBehaviour
         cg.blocksRaycasts = cg.interactable = true;
         iTween.ValueTo(gameObject, iTween.Hash("from", 0f, "to", 1f, "time", 0.2f, "onupdate", nameof(OnFadeUpdate), "easetype", iTween.EaseType.linear));
         
-        var t = Vector3.zero;
-        currentScoreText.transform.localScale = retryButton.transform.localScale = rubyBonusButton.transform.localScale = bestScoreGroup.transform.localScale = t;
+        currentScoreText.transform.localScale = retryButton.transform.localScale = rubyBonusButton.transform.localScale = bestScoreGroup.transform.localScale = Vector3.zero;
         
         rubyBonusButton.OnRewardCollected -= OnRewardCollected;
         rubyBonusButton.OnRewardCollected += OnRewardCollected;

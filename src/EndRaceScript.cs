@@ -47,8 +47,7 @@ public class EndRaceScript : RGMonoBehaviour
 		while (timer < animTime)
 		{
 			timer += TimeManager.DeltaTime;
-			var t = timer / animTime;
-			cg.alpha = t;
+			cg.alpha = timer / animTime;
 			yield return null;
 		}
 

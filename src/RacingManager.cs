@@ -16,7 +16,7 @@ public class RacingManager : MonoSingleton<RacingManager>
         {
             int maxRank = GameManager.Instance.GameSettings.MaximumRankForMaximumDifficulty;
             int rank = Mathf.Min(maxRank, CarUserDataManager.Instance.CurrentRank);
-            return 25 + (int)(rank * 50f / (float)maxRank);
+            return 25 + (int)(rank * 50f / maxRank);
         }
     }
 

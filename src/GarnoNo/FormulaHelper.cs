@@ -13,25 +13,19 @@ namespace GarnoNo
     {
       // Rounds up to a whole number. For example, base 10, multiplier 1.15 and level 3 give 10 ×
       // 1.520875 = 15.20875, which becomes 16.
-      double calculatedValue = Math.Ceiling(baseValue * Math.Pow(multiplier, level));
-
-      return calculatedValue;
+      return Math.Ceiling(baseValue * Math.Pow(multiplier, level));
     }
 
     public static double CalculateValuePrecise(double baseValue, double multiplier, int level)
     {
-      double calculatedValue = baseValue * Math.Pow(multiplier, level);
-
-      return calculatedValue;
+      return baseValue * Math.Pow(multiplier, level);
     }
 
     // Initial_fund * Levels * Multiplier
     public static double CalculateLinearValue(double initialValue, int level, double multiplier = 1)
     {
       // For example, 5 × 4 × 2 = 40.
-      var ret = initialValue * level * multiplier;
-
-      return ret;
+      return initialValue * level * multiplier;
     }
 
     // Initial_fund * ( Levels * (Levels + 1) / 2)
@@ -39,9 +33,7 @@ namespace GarnoNo
     {
       // level × (level + 1) is always even, so the integer division is exact. For example, level 4
       // gives 10, and 3 × 10 = 30.
-      var ret = initialValue * (level * (level + 1) / 2);
-
-      return ret;
+      return initialValue * (level * (level + 1) / 2);
     }
   }
 }

@@ -131,9 +131,7 @@ namespace GarnoNo.Economy
 
         private double GetValue(float baseValue, float multiplier, int level)
         {
-            double curValue = 0;
-
-            curValue = FormulaHelper.CalculateValue(baseValue, multiplier, level);
+            double curValue = FormulaHelper.CalculateValue(baseValue, multiplier, level);
 
             // Never returns less than the level itself, whatever FormulaHelper.CalculateValue
             // yields.

@@ -44,7 +44,6 @@ namespace GarnoNo.Upgrade
             // Description is a format string whose {0} receives CurrentLevel * 10, so level 3
             // shows 30.
             typeDescText.text = string.Format(upgradeDetails.Setup.Description, upgradeDetails.CurrentLevel * 10);
-            var amount = upgradeDetails.GetCurrentPrice();
             // A completed upgrade shows a dash and MAX; otherwise the level shown is the next one,
             // so CurrentLevel 2 reads Level 3.
             feeText.text = $"{(upgradeDetails.IsCompleted() ? "-" : upgradeDetails.GetCurrentPrice().AbbrivateNum())}";
