@@ -139,7 +139,7 @@ public class CarUserDataManager : MonoSingleton<CarUserDataManager>
         set => PlayerPrefs.SetInt(SelectedCarIdKey, value);
     }
 
-    public bool IsMultiplierUnlocked
+    public bool IsMultiplayerUnlocked
     {
         get => GetBool(MultiplayerUnlockedKey, false);
         set => SetBool(MultiplayerUnlockedKey, value);

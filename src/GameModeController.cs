@@ -63,7 +63,7 @@ public class GameModeController : RGMonoBehaviour
 		highScoreText.text = CarUserDataManager.Instance.HighScore.ToString();
 		UpdateUI(RacingManager.Instance.IsMultiplayer);
 		// The notification stays until the race layout is first shown.
-		if (CarUserDataManager.Instance.IsMultiplierUnlocked
+		if (CarUserDataManager.Instance.IsMultiplayerUnlocked
 			&& !CarUserDataManager.Instance.HasPlayedMultiplayer)
 		{
 			buttonItem.ShowNotification();
@@ -72,7 +72,7 @@ public class GameModeController : RGMonoBehaviour
 
 	public void OnSwitchButtonTap()
 	{
-		if (CarUserDataManager.Instance.IsMultiplierUnlocked)
+		if (CarUserDataManager.Instance.IsMultiplayerUnlocked)
 		{
 			var isMultiplayer = !RacingManager.Instance.IsMultiplayer;
 			RacingManager.Instance.IsMultiplayer = isMultiplayer;
@@ -91,7 +91,7 @@ public class GameModeController : RGMonoBehaviour
 
 	public void UpdateUI(bool isMultiplayer)
 	{
-		if (!CarUserDataManager.Instance.IsMultiplierUnlocked)
+		if (!CarUserDataManager.Instance.IsMultiplayerUnlocked)
 		{
 			buttonBackground.sprite = lockedBackground;
 			multiplayerContainer.SetActive(false);

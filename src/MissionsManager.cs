@@ -122,9 +122,9 @@ public class MissionsManager : MonoSingleton<MissionsManager>
     public void MissionCompleted()
     {
         var userData = CarUserDataManager.Instance;
-        if (!userData.IsMultiplierUnlocked && ActiveMission >= settings.MissionCountToUnlockMultiplayerMode)
+        if (!userData.IsMultiplayerUnlocked && ActiveMission >= settings.MissionCountToUnlockMultiplayerMode)
         {
-            userData.IsMultiplierUnlocked = true;
+            userData.IsMultiplayerUnlocked = true;
             TryPlayUnlockAnimation();
         }
         OnMissionsUpdate?.Invoke();
@@ -139,7 +139,7 @@ public class MissionsManager : MonoSingleton<MissionsManager>
     // Plays only while the menu shows (its mode button is active and no game has begun).
     private void TryPlayUnlockAnimation()
     {
-        if (!CarUserDataManager.Instance.IsMultiplierUnlocked || PlayerPrefs.GetInt(UnlockAnimationShownKey, 0) == 1)
+        if (!CarUserDataManager.Instance.IsMultiplayerUnlocked || PlayerPrefs.GetInt(UnlockAnimationShownKey, 0) == 1)
         {
             return;
         }

@@ -78,7 +78,7 @@ public class RaceTests
         Assert.Equal("Complete 3 Challenges", hint.text);
 
         play.Do("call MenuButtons.OnMissionsButtonTap", "wait 1", "call MissionButton.OnSkipButtonTap", "call MissionsPopup.CloseButtonPressed", "wait 1");
-        Assert.True(CarUserDataManager.Instance.IsMultiplierUnlocked);
+        Assert.True(CarUserDataManager.Instance.IsMultiplayerUnlocked);
         Assert.Equal("Tap To Switch", hint.text);
         Assert.True(((GameObject)SceneWiring.Get(SceneWiring.Get(mode, "buttonItem"), "notificationIcon")).activeSelf);
 
