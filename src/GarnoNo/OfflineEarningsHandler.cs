@@ -8,8 +8,6 @@ namespace GarnoNo {
         
         public delegate double ExtraSecondsOverride(DateTime timestamp);
 
-        public delegate bool UnityAction();
-        public delegate double UnityAction_double(double value);
         
         private static readonly string TimestampKey = "Timestamp";
         private bool isTimestampLoaded;
@@ -28,8 +26,8 @@ namespace GarnoNo {
         private UnityAction<PopupBase> OnCollectDoubleButtonPress;
         private UnityAction<double> OnCalculationFinish;
         private UnityAction<double> OnShortTermEarnings;
-        private UnityAction ShortTermOverride;
-        private UnityAction_double CalculationModify;
+        private Func<bool> ShortTermOverride;
+        private Func<double, double> CalculationModify;
         private ExtraSecondsOverride ExtraSecondsOverrideMethod;
         private PopupOfflineEarnings previousPopup;
         
@@ -96,12 +94,12 @@ namespace GarnoNo {
             return this;
         }
 
-        public OfflineEarningsHandler AddShortTermOverride(UnityAction callback) {
+        public OfflineEarningsHandler AddShortTermOverride(Func<bool> callback) {
             ShortTermOverride += callback;
             return this;
         }
 
-        public OfflineEarningsHandler AddCalculationModify(UnityAction_double callback) {
+        public OfflineEarningsHandler AddCalculationModify(Func<double, double> callback) {
             CalculationModify += callback;
             return this;
         }
