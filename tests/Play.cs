@@ -66,6 +66,16 @@ public class Play : IDisposable
         return play.Start().Do("call CustomConsentDialogPopup.OnAcceptButtonTap", "wait 1");
     }
 
+    // Runs the game a frame at a time until done holds, for at most the given seconds, and checks it came.
+    public void WaitFor(Func<bool> done, float seconds)
+    {
+        for (int frame = 0; frame < Math.Round(seconds / EngineLoop.FrameTime) && !done(); frame++)
+        {
+            Do("wait 0.0167");
+        }
+        Assert.True(done());
+    }
+
     // Quits and starts the app again; kept values stay.
     public Play Relaunch()
     {

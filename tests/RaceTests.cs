@@ -34,15 +34,6 @@ public class RaceTests
         return play;
     }
 
-    static void WaitFor(Play play, Func<bool> done, float seconds = 10)
-    {
-        for (float t = 0; t < seconds && !done(); t += EngineLoop.FrameTime)
-        {
-            play.Do("wait 0.0167");
-        }
-        Assert.True(done());
-    }
-
     static RoadObject Finish => Roads.ActiveRoads.FirstOrDefault(r => r is RoadFinish);
 
     // Drives round every turn until only straights lie between the car and the finish road.
@@ -118,7 +109,7 @@ public class RaceTests
         Assert.Equal(leaders, top.Select(r => Text(r, "nameText")));
         Assert.Equal(RacingManager.Instance.LengthOfRace + 4, Finish.RoadCount);
 
-        WaitFor(play, () => GameManager.Instance.IsFinished);
+        play.WaitFor(() => GameManager.Instance.IsFinished, 10);
         Assert.Equal(Finish.RoadCount, Car.RacingStats.RoadIndex);
         Assert.Equal(RigidbodyType2D.Static, Car.GetComponent<Rigidbody2D>().bodyType);
         Assert.Equal(6, GameManager.Instance.FinalRaceResults.Count);
@@ -177,9 +168,9 @@ public class RaceTests
         using var play = RaceMenu(tutorialSeen: false);
         float step = Time.fixedDeltaTime;
         Drive.Start(play);
-        WaitFor(play, () => Time.timeScale == 0f);
+        play.WaitFor(() => Time.timeScale == 0f, 10);
         play.Do("press", "wait 0.1");
-        WaitFor(play, () => Time.timeScale == 0f);
+        play.WaitFor(() => Time.timeScale == 0f, 10);
         Assert.Contains("releaseStep", play.Show());
         play.Do("release", "wait 0.6");
         Assert.Equal(1f, Time.timeScale);

@@ -17,15 +17,6 @@ public class SoloRunTests
 
     static Car Car => CarFactory.Instance.PlayerCar;
 
-    static void WaitFor(Play play, Func<bool> done)
-    {
-        for (int frame = 0; frame < 1200 && !done(); frame++)
-        {
-            play.Do("wait 0.0167");
-        }
-        Assert.True(done());
-    }
-
     [Fact]
     public void SoloRunScoresEachTurnEndsAtAWallAndKeepsTheBest()
     {
@@ -85,7 +76,7 @@ public class SoloRunTests
         Assert.True(rubies > 0);
         Assert.True(RacingManager.Instance.IsFeverMode);
 
-        WaitFor(play, () => Car.LastEnteredRoad.IsLevelChangerEnd);
+        play.WaitFor(() => Car.LastEnteredRoad.IsLevelChangerEnd, 20);
 
         Assert.Equal(2 * rubies, CarUserDataManager.Instance.Currency);
         Assert.Contains($"valueText: {2 * rubies}", play.Show());
@@ -99,18 +90,18 @@ public class SoloRunTests
         var levels = GameManager.Instance.GameSettings.RoadLevelColors.List;
         Assert.True(Drive.Turns(play, 16));
 
-        WaitFor(play, () => Car.LastEnteredRoad.IsLevelChangerBegin);
+        play.WaitFor(() => Car.LastEnteredRoad.IsLevelChangerBegin, 20);
         play.Do("wait 0.5");
         Assert.True(Camera.main.orthographicSize > 9f);
         Assert.True(Play.Find<SpeedParticle>().GetComponent<ParticleSystem>().isPlaying);
         Assert.Contains("PERFECT!", play.Show());
 
-        WaitFor(play, () => Car.LastEnteredRoad.IsLevelChangerMid);
+        play.WaitFor(() => Car.LastEnteredRoad.IsLevelChangerMid, 20);
         play.Do("wait 1.1");
         Assert.False(Play.Find<SpeedParticle>().GetComponent<ParticleSystem>().isPlaying);
         Assert.Equal(new ColorHSV(levels[1].BackgroundColor).h, new ColorHSV(Camera.main.backgroundColor).h, 2);
 
-        WaitFor(play, () => Car.LastEnteredRoad.IsLevelChangerEnd);
+        play.WaitFor(() => Car.LastEnteredRoad.IsLevelChangerEnd, 20);
         play.Do("wait 1.1");
         Assert.Equal(8.5f, Camera.main.orthographicSize, 2);
         Assert.True(Drive.Turns(play, 2));
@@ -121,12 +112,12 @@ public class SoloRunTests
     {
         using var play = Play.FirstStart(tutorialSeen: false);
         Drive.Start(play);
-        WaitFor(play, () => Time.timeScale == 0f);
+        play.WaitFor(() => Time.timeScale == 0f, 20);
         Assert.Contains("tapAndHoldStep", play.Show());
 
         play.Do("press", "wait 0.1");
         Assert.Equal(1f, Time.timeScale);
-        WaitFor(play, () => Time.timeScale == 0f);
+        play.WaitFor(() => Time.timeScale == 0f, 20);
         Assert.Contains("releaseStep", play.Show());
 
         play.Do("release", "wait 0.6");
